@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LoadNextScene : MonoBehaviour {
+
+	void Start () {
+		Application.LoadLevel (1);
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[System.Serializable]
+
+public class EventData  {
+	public int type;
+	public string props;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Recipe : PopUp
+{
+    public int number;
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class SendLivesPopUp : PopUp
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+    }
+}

@@ -68,7 +68,7 @@ public class PlayLevelPopUp : PopUp
 
         for (int i = 0; i < GlobalConfig.currentLevel.data.tasks.Count; i++)
         {
-            if (GlobalConfig.currentLevel.data.tasks[i].winRule != Task.WinRule.NoTaskForWin)
+            if (GlobalConfig.currentLevel.data.tasks[i].winRule != WinRule.None)
             {
                 goalSprites[i].gameObject.SetActive(true);
                 goalSprites[i].spriteName = "Task" + Help.ChangeTaskSprite(GlobalConfig.currentLevel.data.tasks[i]);

@@ -8,7 +8,7 @@ public class Help : MonoBehaviour {
 			y = -LevelConfig.rows* LevelConfig.squareSize.y / 2 + LevelConfig.squareSize.y * y + LevelConfig.squareSize.y / 2}; 
 	}
 
-	public static string ChangeElementSprite(ElementColor elementColor, MatchShape matchShape, ComboType comboType){
+	public static string ChangeElementSprite(ElementColor elementColor, MatchShape matchShape, ComboType comboType = ComboType.None){
 		string spriteSrc = string.Empty;
 
 		if(comboType == ComboType.Package){

@@ -20,7 +20,7 @@ public class Border : MonoBehaviour
             mask.SetActive(true);
         else
             mask.SetActive(false);
-        if (square.squareType != SquareType.Ordanary)
+        if (square.squareType != SquareType.None)
             maskFX.SetActive(true);
         else
             maskFX.SetActive(false);
@@ -164,7 +164,7 @@ public class Border : MonoBehaviour
             mask.SetActive(true);
         else
             mask.SetActive(false);
-        if (square.squareType != SquareType.Ordanary)
+        if (square.squareType != SquareType.None)
             maskFX.SetActive(true);
         else
             maskFX.SetActive(false);
@@ -180,7 +180,7 @@ public class Border : MonoBehaviour
     {
         if (sq == null)
             return true;
-        if (sq.squareType != SquareType.Ordanary)
+        if (sq.squareType != SquareType.None)
             return true;
         return false;
     }

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class IconMovement : MonoBehaviour
+{
+	public MapLevelsController mapLevelsController;
+
+	public void StartPossition(int id)
+	{
+		transform.localPosition = mapLevelsController.mapLevels[id].transform.localPosition;
+	}
+
+	public void MoveIcon(int id)
+	{
+		iTween.MoveTo(gameObject, iTween.Hash("position", mapLevelsController.mapLevels[id].transform.localPosition, "islocal", true, "time", GlobalConfig.iconspeed, "easetype", iTween.EaseType.linear));
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LosePopUp : PopUp
+{
+	public void Init()
+	{
+		GlobalConfig.MinusLife();
+		ClearShow();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DonateShopPopUp : PopUp
+{
+	public void Init(PopUp from)
+	{
+		Show();
+	}
+}

@@ -53,6 +53,7 @@ namespace UnityEngine
 		internal object wait;
 		internal int frame;
 		internal double t;
+		internal long seq;
 		internal bool done;
 	}
 
@@ -83,6 +84,7 @@ namespace UnityEngine
 		static List<MonoBehaviour> starts = new List<MonoBehaviour>();
 		static Dictionary<(Type, string, Type), MethodInfo> methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		internal static int pendingLoad = -1, frame;
+		static long seq;
 		internal static double now;
 		static double fixedTime;
 
@@ -126,7 +128,7 @@ namespace UnityEngine
 			for (bool again = true; again;)
 			{
 				again = false;
-				foreach (var c in cos.ToArray())
+				foreach (var c in cos.OrderBy(x => x.seq).ToArray())
 					if (!c.done && Ready(c)) { Step(c); again = true; }
 			}
 			guiLabels.Clear();
@@ -296,6 +298,7 @@ namespace UnityEngine
 			object y = c.it.Current;
 			c.frame = frame;
 			c.t = now;
+			c.seq = ++seq;
 			c.wait = y is IEnumerator e2 ? c.owner.StartCoroutine(e2) : y;
 		}
 

@@ -261,6 +261,8 @@ public class LevelController : MonoBehaviour
 			}
 		}
 		found.Sort((a, b) => b.nextMatchShape.CompareTo(a.nextMatchShape));
+		foreach (Element e in found)
+			e.nextMatchShape = MatchShape.None;
 		bool matched = false;
 		foreach (Element e in found)
 		{

@@ -34,9 +34,7 @@ public class EventSender : MonoBehaviour
             return;
         events = File.ReadAllText(Application.persistentDataPath + "/eventsData.dat");
         Debug.LogError(events);
-        if (checkConnection())
-            if (events != "")
-                StartCoroutine("SendData");
+        checkConnection();
     }
 
     // Добавляет строку для отправки в файл

@@ -85,6 +85,7 @@ namespace UnityEngine
 		public static int Max(int a, int b) => Math.Max(a, b);
 		public static float Max(float a, float b) => Math.Max(a, b);
 		public static float Min(float a, float b) => Math.Min(a, b);
+		public static int Min(int a, int b) => Math.Min(a, b);
 		public static int Abs(int a) => Math.Abs(a);
 		public static int RoundToInt(float f) => (int)MathF.Round(f);
 	}

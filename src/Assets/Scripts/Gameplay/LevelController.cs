@@ -116,7 +116,7 @@ public class LevelController : MonoBehaviour
 		}
 		squaresController.Init();
 		levelBG.Refresh(GlobalConfig.currentLevel == null ? 1 : GlobalConfig.currentLevel.chapter);
-		hud.Init();
+		hud.RefreshBooster();
 		boyController.Init();
 		congratulationSprite.setCongratulationToFalse();
 		outOfMovesPopUp.adsused = false;

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,9 +11,14 @@ public class HudController : MonoBehaviour
 	public static string[] boosterNames = { "Swap", "Spatula", "Fan", "Dryer", "Tongs" };
 	public static string[] boosterTexts = { "Swap any two neighbours.", "Take away one element.", "Shuffle the board.", "Melt all the chocolate.", "Take away one obstacle or grille." };
 
-	public void Init()
+	public void OnEnable()
 	{
-		RefreshBooster();
+		StartCoroutine(OfferFreeBooster());
+	}
+
+	private IEnumerator OfferFreeBooster()
+	{
+		yield return new WaitForSeconds(1f);
 		foreach (Booster b in boosters)
 		{
 			if (!b.close && PlayerPrefs.GetInt("FreeBooster_" + b.boosterId, 0) == 0)
@@ -20,7 +26,7 @@ public class HudController : MonoBehaviour
 				PlayerPrefs.SetInt("FreeBooster_" + b.boosterId, 1);
 				freeBoosterPopUp.Init(boosterNames[b.boosterId], boosterTexts[b.boosterId], b.boosterId);
 				freeBoosterPopUp.Show();
-				return;
+				yield break;
 			}
 		}
 	}

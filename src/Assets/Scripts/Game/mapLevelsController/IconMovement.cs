@@ -6,7 +6,7 @@ public class IconMovement : MonoBehaviour
 
 	public void StartPossition(int id)
 	{
-		transform.localPosition = mapLevelsController.mapLevels[id].transform.localPosition;
+		transform.localPosition = mapLevelsController.mapLevels[Mathf.Min(id, mapLevelsController.mapLevels.Count - 1)].transform.localPosition;
 	}
 
 	public void MoveIcon(int id)

@@ -18,7 +18,7 @@ public class MapLevelsController : MonoBehaviour {
 		if (GlobalConfig.lastLevelId + 1 < mapLevels.Count) {
 			mapLevels [GlobalConfig.lastLevelId + 1].Init ();
 		}
-		if (GlobalConfig.lastLevelId != GlobalConfig.maxlevel - 1) {
+		if (GlobalConfig.lastLevelId + 1 < mapLevels.Count) {
 			if (PlayerPrefs.GetInt ("Level_" + (GlobalConfig.lastLevelId + 1), 0) == 0) {
 				SetMapPossition (mapLevels[GlobalConfig.lastLevelId + 1].transform.localPosition.y);
 			}

@@ -477,7 +477,10 @@ public class LevelController : MonoBehaviour
 		foreach (Square sq in area)
 		{
 			if (sq.element != null && sq.element.elementEvent != ElementEvent.OnDestroy)
+			{
 				sq.element.scoreforcombo = scoreforcombo;
+				sq.element.test = 1;
+			}
 			sq.Destr();
 		}
 	}

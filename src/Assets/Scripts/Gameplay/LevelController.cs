@@ -507,19 +507,21 @@ public class LevelController : MonoBehaviour
 	private void Win()
 	{
 		DragBlocked = true;
-		int id = GlobalConfig.lastLevelId;
-		int best = PlayerPrefs.GetInt("Level_" + id, 0);
-		if (score > best)
-			PlayerPrefs.SetInt("Level_" + id, score);
+		bool recipe = false;
 		if (MapLevelsController.main != null)
 		{
+			int id = GlobalConfig.lastLevelId;
+			int best = PlayerPrefs.GetInt("Level_" + id, 0);
+			if (score > best)
+				PlayerPrefs.SetInt("Level_" + id, score);
 			MapLevelsController.main.mapLevels[id].bestScore = PlayerPrefs.GetInt("Level_" + id, 0);
 			MapLevelsController.main.Init();
 			if (id + 1 < MapLevelsController.main.mapLevels.Count && MapLevelsController.main.mapLevels[id + 1].bestScore == 0)
 				MapLevelsController.main.iconMovement.MoveIcon(id + 1);
+			recipe = best == 0 && GlobalConfig.currentLevel.level == 15;
 		}
 		boyController.Happy();
-		if (best == 0 && GlobalConfig.currentLevel != null && GlobalConfig.currentLevel.level == 15)
+		if (recipe)
 			reciepeUnlockPopUp.Init(GlobalConfig.currentLevel.chapter);
 		else
 			winPopUp.Show();

@@ -23,8 +23,7 @@ public class MapTests
 	// Starts the game on a new data folder with these PlayerPrefs set beforehand, and opens the map.
 	static Play Start(string levels = null, params (string key, int value)[] prefs)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "bakery-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
+		string dir = Play.NewDir();
 		Application.persistentDataPath = dir;
 		foreach (var (k, v) in prefs) PlayerPrefs.SetInt(k, v);
 		return Open(new Play(0, levels, dataDir: dir));

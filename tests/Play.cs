@@ -12,17 +12,31 @@ using Xunit;
 public sealed class Play
 {
 	public const string Offline = "http://127.0.0.1:9";
+	static readonly string root = Path.Combine(Path.GetTempPath(), "bakery-tests");
 	public readonly string dir;
 	public readonly GameHost host;
 
 	public Play(int scene = 0, string levels = null, string server = Offline, int seed = 7, string dataDir = null)
 	{
-		dir = dataDir ?? Path.Combine(Path.GetTempPath(), "bakery-test-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
+		dir = dataDir ?? NewDir();
 		if (levels != null)
 			File.WriteAllText(Path.Combine(dir, "levelsInfo.dat"), levels);
 		Facebook.Unity.FB.IsLoggedIn = false;
 		host = new GameHost(dir, server, seed, scene);
+	}
+
+	static Play()
+	{
+		if (Directory.Exists(root))
+			Directory.Delete(root, true);
+	}
+
+	// A fresh folder under this run's temporary root.
+	public static string NewDir()
+	{
+		string d = Path.Combine(root, Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(d);
+		return d;
 	}
 
 	// Starts the game, loads the levels and opens the map.

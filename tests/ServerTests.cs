@@ -20,7 +20,7 @@ public class ServerTests
 
 	static Server Serve()
 	{
-		string f = Path.Combine(Path.GetTempPath(), "bakery-levels-" + Guid.NewGuid().ToString("N") + ".json");
+		string f = Path.Combine(Play.NewDir(), "levels.json");
 		File.WriteAllText(f, levels);
 		return new Server(0, f);
 	}
@@ -54,7 +54,6 @@ public class ServerTests
 
 	static GameObject Obj(string name) => EngineHost.Roots().SelectMany(Tree).FirstOrDefault(g => g.name == name);
 	static int MapLevels() => EngineHost.Roots().SelectMany(Tree).Count(g => g.GetComponent<MapLevel>() != null);
-	static string NewDir() { string d = Path.Combine(Path.GetTempPath(), "bakery-test-" + Guid.NewGuid().ToString("N")); Directory.CreateDirectory(d); return d; }
 
 	[Fact]
 	public void StartSignsInAndTakesProgressGoldAndLevelsFromServer()
@@ -62,7 +61,7 @@ public class ServerTests
 		Server s = Serve();
 		try
 		{
-			string dir = NewDir();
+			string dir = Play.NewDir();
 			File.WriteAllText(Path.Combine(dir, "deviceId"), "phone-1");
 			string token = SignIn(s, "phone-1");
 			Give(s, token, 380);

@@ -124,6 +124,7 @@ namespace Host
 		{
 			if (a.Length < 2) throw new Exception("usage: click NAME METHOD [ARG]");
 			GameObject g = Find(a[0]);
+			if (g.GetComponent<Collider>() is Collider col && !col.enabled) throw new Exception(a[0] + " can't be pressed now");
 			string arg = a.Length > 2 ? a[2] : null;
 			var calls = new List<Action>();
 			foreach (var c in g.GetComponents<Component>())

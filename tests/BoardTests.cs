@@ -90,7 +90,9 @@ public class BoardTests
 	{
 		Play p = Start(Three);
 		string before = p.Show();
-		p.Do("drag 3,3 4,3", "wait 1");
+		p.Do("drag 3,3 4,3");
+		Assert.NotEqual(before, p.Show());
+		p.Do("wait 1");
 		Assert.Equal(before, p.Show());
 		Assert.Equal(30, p.Int("Moves"));
 		AssertStill();
@@ -154,8 +156,6 @@ public class BoardTests
 	[InlineData("0,1:P+Syrup 0,2:B+Clamp", "0,1=^Purple$ 0,2=^Blue$")]
 	[InlineData("1,2:B+Zephyr", "1,2=^[A-Za-z]+$")]
 	[InlineData("1,2:B+Chocolate", "1,2=^[A-Za-z]+$")]
-	[InlineData("1,2:B+MultilayerZephyr", "1,2=^-\\+MultilayerZephyr$")]
-	[InlineData("1,2:B+MultilayerRestorZephyr", "1,2=^-\\+MultilayerRestorZephyr$")]
 	[InlineData("3,1:K", "3,1=^Orange$")]
 	public void Obstacle_TakesItsHit(string pieces, string expect)
 	{

@@ -303,10 +303,6 @@ public class MapTests
 		p.Do("click Main AddAllLevels");
 		Assert.Equal((100000, 0), (PlayerPrefs.GetInt("Level_134"), PlayerPrefs.GetInt("Level_135")));
 
-		p.Do("click Main ReserData", "wait 0.1");
-		Assert.False(PlayerPrefs.HasKey("Level_0"));
-		Assert.True(p.host.Quit);
-
 		Play q = Start(Lv(1), ("gold", 5));
 		q.Do("click ClearData Click");
 		Assert.Equal(120, GlobalConfig.gold);

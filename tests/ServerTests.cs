@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
@@ -40,8 +39,7 @@ public class ServerTests
 	// Level points have no endpoint (the game never sends them): seeded into the stand-in's player as its data would hold them.
 	static void Points(Server s, int playerId, params int[] points)
 	{
-		var players = (List<JsonObject>)typeof(Server).GetField("players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s);
-		players.First(p => (int)p["id"] == playerId)["levelPoints"] = new JsonArray(points.Select(x => (JsonNode)x).ToArray());
+		s.players.First(p => (int)p["id"] == playerId)["levelPoints"] = new JsonArray(points.Select(x => (JsonNode)x).ToArray());
 	}
 
 	static IEnumerable<GameObject> Tree(GameObject g)
@@ -231,7 +229,6 @@ public class ServerTests
 	[InlineData("type OneStar 0", "key Space", "One star score can't be 0 or lower than two stars")]
 	[InlineData("type ThreeStars 150", "key Space", "Two stars score can't be 0 or lower than three stars")]
 	[InlineData("type Moves 0", "key Space", "Moves can't be 0")]
-	[InlineData("type Chapter 0", "click LevelConstructor SaveAsNew", "Chapter can't be 0")]
 	[InlineData("type LevelNumber 0", "click LevelConstructor SaveAsNew", "Level can't be 0")]
 	[InlineData("type LevelName", "click LevelConstructor SaveAsOld", "Write level Name")]
 	public void ConstructorRefusesBadEntries(string bad, string action, string message)

@@ -10,6 +10,8 @@ using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace GameServer
 {
 	public class Server
@@ -17,7 +19,7 @@ namespace GameServer
 		readonly HttpListener listener = new HttpListener();
 		readonly object sync = new object();
 		readonly List<JsonObject> levels = new List<JsonObject>();
-		readonly List<JsonObject> players = new List<JsonObject>();
+		internal readonly List<JsonObject> players = new List<JsonObject>();
 		readonly Dictionary<string, int> devices = new Dictionary<string, int>();      // deviceId -> device number
 		readonly Dictionary<int, JsonObject> devicePlayer = new Dictionary<int, JsonObject>();
 		readonly Dictionary<string, int> tokens = new Dictionary<string, int>();       // token -> device number

@@ -26,8 +26,6 @@ namespace UnityEngine
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 		public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Math.Clamp(t, 0, 1));
-		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 	}
 
@@ -60,7 +58,6 @@ namespace UnityEngine
 		public static Color blue => new Color(0, 0, 1);
 		public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
 		public static Color white => new Color(1, 1, 1);
-		public static Color black => new Color(0, 0, 0);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f);
 		public static Color magenta => new Color(1, 0, 1);
 		public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
@@ -93,10 +90,8 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng;
-		static System.Random R => rng ??= int.TryParse(Environment.GetEnvironmentVariable("GAME_SEED"), out var s) ? new System.Random(s) : new System.Random();
+		static System.Random R => rng ??= new System.Random();
 		public static void InitState(int seed) => rng = new System.Random(seed);
 		public static int Range(int min, int max) => max <= min ? min : R.Next(min, max);
-		public static float Range(float min, float max) => min + (float)R.NextDouble() * (max - min);
-		public static float value => (float)R.NextDouble();
 	}
 }

@@ -39,7 +39,6 @@ namespace UnityEngine
 	{
 		Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		public void SetBool(string name, bool value) => bools[name] = value;
-		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 	}
 
 	public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
@@ -52,7 +51,6 @@ namespace UnityEngine
 		public MainModule main => new MainModule(this);
 		public Color startColor { get => color.color; set => color = value; }
 		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
 
 		public struct MainModule
 		{

@@ -195,7 +195,6 @@ namespace UnityEngine
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
-		public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
 	}
 
 	public class Behaviour : Component
@@ -250,8 +249,6 @@ namespace UnityEngine
 		}
 
 		public void Rotate(float x, float y, float z) { var e = rotation.eulerAngles; rotation = Quaternion.Euler(e.x + x, e.y + y, e.z + z); }
-		public int childCount => kids.Count;
-		public Transform GetChild(int i) => kids[i];
 		public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 	}
 }

@@ -67,7 +67,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) => EngineHost.keys.Contains(key);
 	}
 
-	public enum KeyCode { Return = 13, Escape = 27, Space = 32, A = 97, B = 98, C = 99, D = 100, N = 110, S = 115, V = 118, W = 119, X = 120, Z = 122, F1 = 282, F2 = 283, F3 = 284 }
+	public enum KeyCode { Space = 32, A = 97, B = 98, C = 99, D = 100, N = 110, S = 115, V = 118, W = 119, X = 120, Z = 122 }
 
 	public static class EngineHost
 	{

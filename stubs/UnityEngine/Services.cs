@@ -17,7 +17,6 @@ namespace UnityEngine
 	{
 		static void Write(string kind, object m) => Console.Error.WriteLine(kind + (m?.ToString() ?? "Null").Replace("\r", "").Replace('\n', ' '));
 		public static void Log(object message) => Write("", message);
-		public static void LogWarning(object message) => Write("Warning: ", message);
 		public static void LogError(object message) => Write("Error: ", message);
 	}
 
@@ -77,8 +76,6 @@ namespace UnityEngine
 		{
 			get
 			{
-				var env = Environment.GetEnvironmentVariable("GAME_DEVICE_ID");
-				if (!string.IsNullOrEmpty(env)) return env;
 				var f = Path.Combine(Application.persistentDataPath, "deviceId");
 				if (!File.Exists(f)) File.WriteAllText(f, Guid.NewGuid().ToString("N"));
 				return File.ReadAllText(f).Trim();
@@ -104,20 +101,16 @@ namespace UnityEngine
 				if (File.Exists(f))
 					using (var doc = JsonDocument.Parse(File.ReadAllText(f)))
 						foreach (var p in doc.RootElement.EnumerateObject())
-							prefs[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString()
-								: p.Value.GetRawText().IndexOfAny(new[] { '.', 'e', 'E' }) >= 0 ? p.Value.GetSingle() : (object)p.Value.GetInt32();
+							prefs[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : (object)p.Value.GetInt32();
 				return prefs;
 			}
 		}
 
 		public static int GetInt(string key, int defaultValue = 0) => D.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => D.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) { D[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { D[key] = value; Save(); }
 		public static void SetString(string key, string value) { D[key] = value; Save(); }
 		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteKey(string key) { D.Remove(key); Save(); }
 		public static void DeleteAll() { D.Clear(); Save(); }
 
 		public static void Save()
@@ -130,12 +123,7 @@ namespace UnityEngine
 				{
 					w.WritePropertyName(kv.Key);
 					if (kv.Value is string s) w.WriteStringValue(s);
-					else if (kv.Value is int i) w.WriteNumberValue(i);
-					else
-					{
-						var f = ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture);
-						w.WriteRawValue(f.IndexOfAny(new[] { '.', 'E' }) >= 0 ? f : f + ".0");
-					}
+					else w.WriteNumberValue((int)kv.Value);
 				}
 				w.WriteEndObject();
 			}
@@ -149,12 +137,8 @@ namespace UnityEngine
 	{
 		public static Object Load(string path)
 		{
-			foreach (var ext in new[] { ".json", ".txt", ".bytes" })
-			{
-				var f = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-				if (File.Exists(f)) return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(f) };
-			}
-			return null;
+			var f = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+			return File.Exists(f) ? new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(f) } : null;
 		}
 	}
 

@@ -4,6 +4,7 @@ public class LosePopUp : PopUp
 {
 	public void Init()
 	{
+		LevelController.main.StopAllCoroutines();
 		GlobalConfig.MinusLife();
 		ClearShow();
 	}

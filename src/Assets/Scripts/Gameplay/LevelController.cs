@@ -116,7 +116,7 @@ public class LevelController : MonoBehaviour
 		}
 		squaresController.Init();
 		levelBG.Refresh(GlobalConfig.currentLevel == null ? 1 : GlobalConfig.currentLevel.chapter);
-		hud.RefreshBooster();
+		hud.Init();
 		boyController.Init();
 		congratulationSprite.setCongratulationToFalse();
 		outOfMovesPopUp.adsused = false;
@@ -234,7 +234,7 @@ public class LevelController : MonoBehaviour
 		}
 		congratulationSprite.CheckForCongratulation(score - turnScore);
 		lollipop = teeth = superhand = false;
-		hud.RefreshBooster();
+		hud.Init();
 		if (Won())
 			Win();
 		else if (moves <= 0)
@@ -420,7 +420,7 @@ public class LevelController : MonoBehaviour
 			TasksMinus((int)shape + 5, 0);
 			Spawn(shape, el);
 			area = ShapeArea(el, shape, ElementColor.None);
-			area.Remove(el.square);
+			area.RemoveAll(sq => sq == el.square);
 		}
 		else
 		{

@@ -31,11 +31,20 @@ public class HudController : MonoBehaviour
 		}
 	}
 
-	public void RefreshBooster()
+	public void Init()
 	{
 		foreach (Booster b in boosters)
 		{
 			b.Init(false);
+			b.Refresh();
+		}
+	}
+
+	public void RefreshBooster()
+	{
+		foreach (Booster b in boosters)
+		{
+			b.Refresh();
 		}
 	}
 

@@ -122,12 +122,14 @@ public class EndLevelTests
 	[Fact]
 	public void QuittingALevelLosesALife()
 	{
+		// quit while the winning match is still going off: the level is lost, not won
 		Play p = Map(1, OneMatch, 10, ThreeRed).Level(1);
-		p.Do("click QuitBtn OnClick", "wait 1");
+		p.Do("drag 2,1 2,0", "click QuitBtn OnClick", "wait 0.2");
 		Assert.Equal(new[] { "QuitLevel" }, p.Popups());
-		p.Do("click QuitLevel Quit", "wait 1.5");
+		p.Do("click QuitLevel Quit", "wait 4");
 		Assert.Equal(new[] { "Lose" }, p.Popups());
 		Assert.Equal(4, GlobalConfig.lifecount);
+		Assert.Equal(0, PlayerPrefs.GetInt("Level_0"));
 	}
 
 	// Buys booster id through the in-game shop at its price (3 for it).

@@ -122,6 +122,7 @@ public class BoardTests
 	// set off in a match (stripes, Package, LittleT), swapped (BigT, Bomb with a colour) or swapped together.
 	[Theory]
 	[InlineData(Three + "1,1:Ph", Move, "ooooo/ooooo/ooooo/xxxxx/ooooo")]
+	[InlineData(Three + "1,1:Ph 4,1:B+Marmalade", Move, "ooooo/ooooo/ooooo/xxxxx/ooooo")]
 	[InlineData(Three + "1,1:Pv", Move, "oxooo/oxooo/oxooo/xxxoo/oxooo")]
 	[InlineData(Three + "1,1:Pp", Move, "ooooo/ooooo/xxxoo/xxxoo/xxxoo")]
 	[InlineData(Three + "1,1:Pt", Move, "ooooo/ooooo/oxooo/xxxoo/oxooo")]

@@ -234,6 +234,7 @@ public class LevelController : MonoBehaviour
 		}
 		congratulationSprite.CheckForCongratulation(score - turnScore);
 		lollipop = teeth = superhand = false;
+		stripedElementsDestr = new List<Element>();
 		hud.Init();
 		if (Won())
 			Win();
@@ -409,9 +410,15 @@ public class LevelController : MonoBehaviour
 			fxController.Spawn(8, c, r, color, null, LevelConfig.columns - 1 - c, c, LevelConfig.rows - 1 - r, r);
 	}
 
+	private static bool Stripe(MatchShape shape)
+	{
+		return shape == MatchShape.HorizontalStripped || shape == MatchShape.VerticalStripped;
+	}
+
 	private void SetOff(DestrEvent de)
 	{
 		List<Square> area = new List<Square>();
+		List<Square> striped = new List<Square>();
 		MatchShape shape = de.firstMatch;
 		Element el = de.main;
 		int scoreforcombo = 1;
@@ -421,6 +428,8 @@ public class LevelController : MonoBehaviour
 			Spawn(shape, el);
 			area = ShapeArea(el, shape, ElementColor.None);
 			area.RemoveAll(sq => sq == el.square);
+			if (Stripe(shape))
+				striped.AddRange(area);
 		}
 		else
 		{
@@ -456,7 +465,12 @@ public class LevelController : MonoBehaviour
 			{
 				Element second = de.second;
 				area = ShapeArea(el, mainShape, second.testColor);
-				area.AddRange(ShapeArea(second, secondShape, el.testColor));
+				if (Stripe(mainShape))
+					striped.AddRange(area);
+				List<Square> secondArea = ShapeArea(second, secondShape, el.testColor);
+				if (Stripe(secondShape))
+					striped.AddRange(secondArea);
+				area.AddRange(secondArea);
 				Spawn(mainShape, el);
 				Spawn(secondShape, second);
 			}
@@ -469,9 +483,10 @@ public class LevelController : MonoBehaviour
 		if (shape == MatchShape.BigT)
 			scoreforcombo = 400;
 		Help.RemoveDuplicates(area);
-		foreach (Square sq in area)
+		Help.RemoveDuplicates(striped);
+		foreach (Square sq in striped)
 		{
-			if (sq.element != null && (shape == MatchShape.HorizontalStripped || shape == MatchShape.VerticalStripped))
+			if (sq.element != null)
 				stripedElementsDestr.Add(sq.element);
 		}
 		foreach (Square sq in area)

@@ -19,11 +19,7 @@ public class EndLevelTests
 
 	static string Column(Play p, int c) => string.Join(" ", Enumerable.Range(0, LevelConfig.rows).Select(r => p.Cell(c, r)));
 
-	static bool Shown(string name)
-	{
-		bool F(GameObject g) => g.activeInHierarchy && (g.name == name || g.transform.Cast<Transform>().Any(t => F(t.gameObject)));
-		return EngineHost.Roots().Any(F);
-	}
+	static bool Shown(string name) => Play.Obj(name).activeInHierarchy;
 
 	// Levels 1..n, prefs set before the map is built, then the map.
 	static Play Map(int n, string[] grid, int turns, int[][] tasks, params (string, int)[] prefs)

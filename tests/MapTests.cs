@@ -14,8 +14,7 @@ public class MapTests
 	// n levels of chapter 1, each with one goal: 7 Yellow, stars at 100/200/300.
 	static string Lv(int n) => Play.Levels(Enumerable.Range(1, n).Select(i => Play.Level(i, Grid, tasks: new[] { new[] { 2, 2, 0, 7 } })).ToArray());
 
-	static IEnumerable<GameObject> All(GameObject g) => new[] { g }.Concat(g.transform.Cast<Transform>().SelectMany(t => All(t.gameObject)));
-	static GameObject Obj(string name) => EngineHost.Roots().SelectMany(All).First(g => g.name == name);
+	static GameObject Obj(string name) => Play.Obj(name);
 	static T Comp<T>() => EngineHost.Roots().SelectMany(g => g.GetComponentsInChildren<T>()).First();
 	static List<MapLevel> Map() => MapLevelsController.main.mapLevels;
 	static IEnumerable<NotificationParams> LifeNotes() => NotificationManager.scheduled.Where(n => n.Message.StartsWith("Your lives"));

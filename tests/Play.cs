@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Host;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -52,6 +53,12 @@ public sealed class Play
 	{
 		Do("click MapLevel" + k + " Click", "wait 1", "click PlayLevel Play", "wait 1.5");
 		return this;
+	}
+
+	// The object NAME in the scene, active or not (null when there is none).
+	public static GameObject Obj(string name)
+	{
+		return EngineHost.Roots().SelectMany(g => g.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
 	}
 
 	public string Do(params string[] commands)

@@ -42,16 +42,8 @@ public class ServerTests
 		s.players.First(p => (int)p["id"] == playerId)["levelPoints"] = new JsonArray(points.Select(x => (JsonNode)x).ToArray());
 	}
 
-	static IEnumerable<GameObject> Tree(GameObject g)
-	{
-		if (!g.activeInHierarchy) yield break;
-		yield return g;
-		foreach (Transform t in g.transform)
-			foreach (GameObject k in Tree(t.gameObject)) yield return k;
-	}
-
-	static GameObject Obj(string name) => EngineHost.Roots().SelectMany(Tree).FirstOrDefault(g => g.name == name);
-	static int MapLevels() => EngineHost.Roots().SelectMany(Tree).Count(g => g.GetComponent<MapLevel>() != null);
+	static GameObject Obj(string name) => Play.Obj(name);
+	static int MapLevels() => MapLevelsController.main.mapLevels.Count;
 
 	[Fact]
 	public void StartSignsInAndTakesProgressGoldAndLevelsFromServer()

@@ -147,7 +147,7 @@ public class BoardTests
 	// Obstacles under, on and next to the standard match; each expectation is "C,R=regex on the show token".
 	// Jelly goes with its element; Marmalade and Clamp take the hit for theirs; Syrup also hits its neighbours' obstacles;
 	// Marmalade, Zephyr, Chocolate, multilayers and BlackGrille next to a match take a hit, Clamp does not (and holds
-	// its element: the square under it is filled diagonally).
+	// its element: the square under it is filled diagonally); one on a square with no element scores its own points.
 	[Theory]
 	[InlineData("0,1:P~Jelly", "0,1=^[A-Za-z]+$")]
 	[InlineData("0,1:P+Marmalade", "0,1=^Purple$")]
@@ -157,15 +157,17 @@ public class BoardTests
 	[InlineData("0,1:P+Syrup 0,2:B+Clamp", "0,1=^Purple$ 0,2=^Blue$")]
 	[InlineData("1,2:B+Zephyr", "1,2=^[A-Za-z]+$")]
 	[InlineData("1,2:B+Chocolate", "1,2=^[A-Za-z]+$")]
+	[InlineData("1,2:.+Zephyr", "1,2=^[A-Za-z]+$ Score=^60$")]
+	[InlineData("1,2:.+Chocolate", "1,2=^[A-Za-z]+$ Score=^60$")]
 	[InlineData("3,1:K", "3,1=^Orange$")]
 	public void Obstacle_TakesItsHit(string pieces, string expect)
 	{
 		Play p = Start(Three + pieces);
-		p.Do(Move, "wait 4");
+		p.Do(Move, "wait 4.5");
 		foreach (string e in expect.Split(' '))
 		{
 			string[] a = e.Split('=', 2);
-			Assert.Matches(a[1], At(p, a[0]));
+			Assert.Matches(a[1], a[0] == "Score" ? p.Label("Score") : At(p, a[0]));
 		}
 		AssertStill();
 	}

@@ -147,9 +147,10 @@ public class EndLevelTests
 		Play p = Map(1, OneMatch, 10, ThreeRed, ("Level_18", 1)).Level(1);
 		Assert.Equal(new[] { "FreeBooster" }, p.Popups());
 		Assert.Equal("Swap", p.Label("FreeBoosterName"));
-		p.Do("click FreeBooster GetFreeBooster", "wait 1");
+		p.Do("click FreeBooster GetFreeBooster");
+		Assert.Equal("1", p.Label("Booster0Count"));
+		p.Do("wait 1");
 		Assert.Empty(p.Popups());
-		Assert.Equal(1, GlobalConfig.booster(0));
 		p.Do("click QuitBtn OnClick", "wait 1", "click QuitLevel Quit", "wait 1.5", "click LoseClose OnClick", "wait 1");
 		p.Level(1);
 		Assert.Empty(p.Popups());

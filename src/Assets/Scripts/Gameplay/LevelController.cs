@@ -217,6 +217,8 @@ public class LevelController : MonoBehaviour
 			}
 			if (elementsForDestr.Count != 0)
 				yield return new WaitForSeconds(0.9f);
+			else if (hit.Count != 0 || obstacleForDestr.Count != 0)
+				yield return new WaitForSeconds(0.2f);
 			elementsForDestr = new List<Element>();
 			obstacleForDestr = new List<Square>();
 			yield return StartCoroutine(Refill());

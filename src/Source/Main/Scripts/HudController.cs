@@ -25,7 +25,11 @@ public class HudController : MonoBehaviour
 			{
 				PlayerPrefs.SetInt("FreeBooster_" + b.boosterId, 1);
 				freeBoosterPopUp.Init(boosterNames[b.boosterId], boosterTexts[b.boosterId], b.boosterId);
+				int count = GlobalConfig.booster(b.boosterId, 0);
 				freeBoosterPopUp.Show();
+				while (GlobalConfig.booster(b.boosterId, 0) == count && freeBoosterPopUp.popUpQueue.popupQueue.Contains(freeBoosterPopUp))
+					yield return null;
+				RefreshBooster();
 				yield break;
 			}
 		}

@@ -18,6 +18,7 @@ namespace Host
 			EngineHost.Reset();
 			if (dataDir != null) Application.persistentDataPath = dataDir;
 			if (serverUrl != null) GlobalConfig.serverurl = serverUrl;
+			Application.internetReachability = serverUrl == null ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 			if (seed.HasValue) UnityEngine.Random.InitState(seed.Value);
 			Scenes.Register();
 			EngineHost.LoadScene(scene);
@@ -158,6 +159,8 @@ namespace Host
 				foreach (var l in g.GetComponents<UILabel>())
 					if (!string.IsNullOrEmpty(l.text)) o.WriteLine("label " + g.name + ": " + l.text.Replace("\n", " "));
 			foreach (var s in EngineHost.guiLabels) o.WriteLine("gui: " + s);
+			foreach (var m in active.Select(g => g.GetComponent<MapLevel>()).Where(m => m != null))
+				o.WriteLine("map " + m.name + ": " + (m.bc.enabled ? "open" : "locked") + ", stars " + (m.threeStar.activeInHierarchy ? 3 : m.twoStar.activeInHierarchy ? 2 : m.oneStar.activeInHierarchy ? 1 : 0));
 			var lc = LevelController.main;
 			if (lc == null || lc.squares.Count == 0 || !lc.squares[0].gameObject.activeInHierarchy) return;
 			for (int r = LevelConfig.rows - 1; r >= 0; r--)

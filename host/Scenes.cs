@@ -49,6 +49,7 @@ namespace Host
 		static UILabel Lbl(string name, Transform parent, string text = "", bool active = true) { var l = Add<UILabel>(name, parent, active); l.text = text; return l; }
 		static List<T> N<T>(int n, Func<int, T> f) { var l = new List<T>(); for (int i = 0; i < n; i++) l.Add(f(i)); return l; }
 		static void Btn(string name, Transform parent, Action onClick) => Add<Button>(name, parent).onClick = onClick;
+		static T On<T>(T c, Action onClick) where T : Component { c.gameObject.AddComponent<Button>().onClick = onClick; return c; }
 		static ScoreLabel Score(Transform parent) { var s = Add<ScoreLabel>("ScoreLabel", parent, false); s.lbl = s.gameObject.AddComponent<UILabel>(); return s; }
 
 		// Roots are built inactive and activated together at the end, so that Awake/OnEnable/Start run in Unity's order.
@@ -123,7 +124,7 @@ namespace Host
 			o.donateShopPopUp = donateShop;
 			o.eventSender = eventSender;
 			o.goldCount = Lbl("OutOfMovesGold", o.transform);
-			o.adsbg = Spr("AdsBg", o.transform);
+			o.adsbg = On(Spr("AdsBg", o.transform), o.PlayForFree);
 			o.adsbg.gameObject.AddComponent<BoxCollider>();
 			o.watchAdLbl = Lbl("WatchAdLbl", o.adsbg.transform);
 			o.fader = Go("AdFader", o.transform, false);
@@ -243,7 +244,7 @@ namespace Host
 			string[] icons = { "icon_swap2", "icon_shovel", "icon_swap", "icon_dryer", "icon_claws" };
 			hc.boosters = N(5, i =>
 			{
-				var b = Add<Booster>("Booster" + i, hc.transform);
+				var b = On(Add<Booster>("Booster" + i, hc.transform), () => hc.UseBooster(i));
 				b.boosterId = i;
 				b.spriteName = icons[i];
 				b.bg = b.gameObject.AddComponent<UISprite>();
@@ -297,9 +298,9 @@ namespace Host
 			var rot = Add<MagicWheelRotate>("Wheel", wheel.transform);
 			rot.rotateSpeed = -10;
 			rot.giftProbability = new List<float> { 25, 40, 45, 60, 75, 80, 95, 100 };
-			GameObject WheelBtn(string n) { var s = Spr(n, wheel.transform); s.gameObject.AddComponent<BoxCollider>(); return s.gameObject; }
-			rot.stopBtn = WheelBtn("StopBtn");
-			rot.collectBtn = WheelBtn("CollectBtn");
+			GameObject WheelBtn(string n, Action onClick) { var s = On(Spr(n, wheel.transform), onClick); s.gameObject.AddComponent<BoxCollider>(); return s.gameObject; }
+			rot.stopBtn = WheelBtn("StopBtn", rot.Stop);
+			rot.collectBtn = WheelBtn("CollectBtn", rot.Collect);
 			var shop = Pop<BoosterShopPopUp>("BoosterShop");
 			shop.donateShopPopUp = donateShop;
 			shop.eventSender = eventSender;
@@ -323,7 +324,8 @@ namespace Host
 			play.goalGrid = Add<UIGrid>("Goals", pt);
 			play.goalSprites = N(3, i => Spr("Goal" + (i + 1), play.goalGrid.transform));
 			play.goalLabels = N(3, i => Lbl("Goal" + (i + 1) + "Lbl", play.goalSprites[i].transform));
-			play.boosterIcon = N(3, i => { var s = Spr("PreBooster" + (i + 1), pt); s.gameObject.AddComponent<BoxCollider>(); return s; });
+			Action[] preBoosters = { play.Stripped, play.Package, play.Bomb };
+			play.boosterIcon = N(3, i => { var s = On(Spr("PreBooster" + (i + 1), pt), preBoosters[i]); s.gameObject.AddComponent<BoxCollider>(); return s; });
 			play.boosterCheck = N(3, i => Go("Check", play.boosterIcon[i].transform));
 			play.boosterPlus = N(3, i => Go("Plus", play.boosterIcon[i].transform));
 			play.boosterValue = N(3, i => Lbl("PreBooster" + (i + 1) + "Value", play.boosterIcon[i].transform));
@@ -340,9 +342,9 @@ namespace Host
 			mc.liveTimer = Lbl("LiveTimer", mt);
 			mc.liveCount = Lbl("LiveCount", mt);
 			mc.goldCount = Lbl("Gold", mt);
-			mc.livesAddBtn = Add<BoxCollider>("LivesAddBtn", mt);
-			mc.bakeryBtn = Go("BakeryBtn", mt);
-			mc.magicWhellBtn = rot.magicWheelBtn = Go("MagicWheelBtn", mt);
+			mc.livesAddBtn = On(Add<BoxCollider>("LivesAddBtn", mt), mc.GetLives);
+			mc.bakeryBtn = On(Go("BakeryBtn", mt).transform, mc.Bakery).gameObject;
+			mc.magicWhellBtn = rot.magicWheelBtn = On(Go("MagicWheelBtn", mt).transform, mc.MagicWhellShow).gameObject;
 
 			var map = Add<MapLevelsController>("Map", mt);
 			map.panel = map.gameObject.AddComponent<UIPanel>();
@@ -388,6 +390,9 @@ namespace Host
 		void Constructor()
 		{
 			Shared(p => p.ClearHide());
+			// No map here: the play-test's end popups are not the map's "Win" and "Lose", whose rating reads the level chosen on it.
+			win.name = "PlayTestWin";
+			lose.name = "PlayTestLose";
 			var lcon = Root("LevelConstructor").AddComponent<LevelConstructor>();
 			var game = lcon.game = Go("Game", null);
 			lcon.levelController = BuildGame(Go("Level", game.transform).transform, Go("HUD", game.transform).transform, null);

@@ -31,7 +31,7 @@ public class EndLevelTests
 	}
 
 	// A player's matching swap: the first three-in-a-row tip the game's AI finds, dragged onto its square.
-	static void Move(Play p)
+	internal static void Move(Play p)
 	{
 		LevelAi.main.FindAllPosibleMatches();
 		Tip t = LevelAi.main.tips.First(x => x.elements.Count == 3);
@@ -101,12 +101,13 @@ public class EndLevelTests
 		p.Do("click DonateShop Hide", "wait 1.5");
 		Assert.Equal(new[] { "OutOfMoves" }, p.Popups());
 		Assert.Equal("Free Moves", p.Label("WatchAdLbl"));
-		p.Do("click OutOfMoves PlayForFree", "wait 1");
+		p.Do("click AdsBg OnClick", "wait 1");
 		Assert.Empty(p.Popups());
 		Assert.Equal("3", p.Label("Moves"));
 		for (int i = 0; i < 3; i++) Move(p);
 		Assert.Equal(new[] { "OutOfMoves" }, p.Popups());
 		Assert.Equal("Once at level", p.Label("WatchAdLbl"));
+		Assert.Equal("error: AdsBg can't be pressed now\n", p.host.Run("click AdsBg OnClick"));
 		Assert.Equal(5, GlobalConfig.lifecount);
 		p.Do("click OutOfMoves OnHide", "wait 1.5");
 		Assert.Equal(new[] { "Lose" }, p.Popups());
@@ -132,7 +133,7 @@ public class EndLevelTests
 	static void Buy(Play p, int id, int price)
 	{
 		int gold = GlobalConfig.gold;
-		p.Do("click Boosters UseBooster " + id, "wait 1");
+		p.Do("click Booster" + id + " OnClick", "wait 1");
 		Assert.Equal(new[] { "BoosterShopIngame" }, p.Popups());
 		Assert.Equal(price.ToString(), p.Label("Price3"));
 		p.Do("click BoosterShopIngame BuyFirstPackage", "wait 1");
@@ -172,41 +173,41 @@ public class EndLevelTests
 
 		// Dryer: all chocolate melts.
 		Buy(p, 3, 90);
-		p.Do("click Boosters UseBooster 3", "wait 4");
+		p.Do("click Booster3 OnClick", "wait 4");
 		Assert.DoesNotContain("Chocolate", Board(p));
 		Assert.Equal(2, GlobalConfig.booster(3));
 
 		// Swap (one given): a swap that makes no match stays.
-		p.Do("click Boosters UseBooster 0", "drag 3,0 4,0", "wait 4");
+		p.Do("click Booster0 OnClick", "drag 3,0 4,0", "wait 4");
 		Assert.Equal("Purple Blue", p.Cell(3, 0) + " " + p.Cell(4, 0));
 		Assert.Equal(0, GlobalConfig.booster(0));
 
 		// Spatula: the tapped element goes, the column falls.
 		Buy(p, 1, 45);
 		string column = Column(p, 3);
-		p.Do("click Boosters UseBooster 1", "tap 3,0", "wait 4");
+		p.Do("click Booster1 OnClick", "tap 3,0", "wait 4");
 		Assert.StartsWith(column.Substring(column.IndexOf(' ') + 1), Column(p, 3));
 		Assert.Equal(2, GlobalConfig.booster(1));
 
 		// Tongs: an obstacle, then a grille.
 		Buy(p, 4, 90);
-		p.Do("click Boosters UseBooster 4", "tap 2,2", "wait 4");
+		p.Do("click Booster4 OnClick", "tap 2,2", "wait 4");
 		Assert.DoesNotContain("Marmalade", Board(p));
-		p.Do("click Boosters UseBooster 4", "tap 4,2", "wait 4");
+		p.Do("click Booster4 OnClick", "tap 4,2", "wait 4");
 		Assert.DoesNotContain("BlackGrille", Board(p));
 		Assert.Equal(1, GlobalConfig.booster(4));
 
 		// Fan: the board is shuffled.
 		Buy(p, 2, 75);
 		string board = Board(p);
-		p.Do("click Boosters UseBooster 2", "wait 1");
+		p.Do("click Booster2 OnClick", "wait 1");
 		Assert.NotEqual(board, Board(p));
 		Assert.Equal(2, GlobalConfig.booster(2));
 		Assert.Equal("10", p.Label("Moves"));
 
 		// No Swap left and 0 gold for its 60: the gold shop.
 		Assert.Equal(0, GlobalConfig.gold);
-		p.Do("click Boosters UseBooster 0", "wait 1");
+		p.Do("click Booster0 OnClick", "wait 1");
 		Assert.Equal("60", p.Label("Price3"));
 		p.Do("click BoosterShopIngame BuyFirstPackage", "wait 1.5");
 		Assert.Equal(new[] { "DonateShop" }, p.Popups());
@@ -219,19 +220,18 @@ public class EndLevelTests
 		string[] grid = { "B P B P B", "P B P B P", "B P B P B", "P B P B P", "B P B P B" };
 		Play p = Map(1, grid, 10, ThreeRed, ("Level_10", 1), ("Tutorial_1", 1), ("gold", 200));
 		p.Do("click MapLevel1 Click", "wait 1");
-		string[] buy = { "Stripped", "Package", "Bomb" };
 		int[] price = { 30, 45, 60 };
 		int gold = 200;
 		for (int i = 0; i < 3; i++)
 		{
-			p.Do("click PlayLevel " + buy[i], "wait 1");
+			p.Do("click PreBooster" + (i + 1) + " OnClick", "wait 1");
 			Assert.Equal(new[] { "BoosterShop" }, p.Popups());
 			Assert.Equal(price[i].ToString(), p.Label("BoosterShopPrice"));
 			p.Do("click BoosterShop Buy", "wait 1.5");
 			Assert.Equal(new[] { "PlayLevel" }, p.Popups());
 			Assert.Equal(gold -= price[i], GlobalConfig.gold);
 			Assert.Equal("3", p.Label("PreBooster" + (i + 1) + "Value"));
-			p.Do("click PlayLevel " + buy[i]);
+			p.Do("click PreBooster" + (i + 1) + " OnClick");
 			Assert.Null(p.Label("PreBooster" + (i + 1) + "Value"));
 		}
 		p.Do("click PlayLevel Play", "wait 1.5");

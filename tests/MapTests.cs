@@ -106,12 +106,12 @@ public class MapTests
 	[InlineData(7, 7, 1, 0)]
 	public void MagicWheel_GiftChoiceAndPrize(int first, int giftId, int booster, int gold)
 	{
-		Play p = Play.Map(Lv(1));
+		Play p = Start(Lv(1), ("Bonus_day", DateTime.Now.Day % 28 + 1));
 		var rot = Comp<MagicWheelRotate>();
 		rot.giftProbability = Enumerable.Range(0, 8).Select(i => i < first ? -1f : 100f).ToList();
-		p.Do("click Main MagicWhellShow", "wait 1");
+		p.Do("click MagicWheelBtn OnClick", "wait 2.5");
 		Assert.Equal(giftId, rot.giftId);
-		p.Do("click Wheel Stop", "click Wheel Collect");
+		p.Do("click StopBtn OnClick", "wait 4", "click CollectBtn OnClick");
 		Assert.Equal(Enumerable.Range(0, 8).Select(n => n == booster ? 1 : 0), Enumerable.Range(0, 8).Select(n => GlobalConfig.booster(n)));
 		Assert.Equal(120 + gold, GlobalConfig.gold);
 		if (gold > 0) Assert.Contains("\"amount\": " + gold + ",", EventSender.main.events);
@@ -145,12 +145,10 @@ public class MapTests
 		Play p = Start(Lv(3), ("Level_0", 250));
 		Assert.Empty(p.Popups());
 		var ml = Map();
-		Assert.Equal(new[] { "MapLevel1", "MapLevel2", "MapLevel3" }, ml.Select(m => m.name));
-		Assert.Equal(new[] { true, true, false }, ml.Select(m => m.bc.enabled));
+		Assert.Equal(new[] { "map MapLevel1: open, stars 2", "map MapLevel2: open, stars 0", "map MapLevel3: locked, stars 0" },
+			p.Show().Split('\n').Where(l => l.StartsWith("map ")));
 		Assert.Equal(1f, ml[1].spr.color.r);
 		Assert.True(ml[2].spr.color.r < 0.5f);
-		Assert.Equal(new[] { true, false, false }, ml.Select(m => m.starsGO.activeSelf));
-		Assert.Equal(new[] { false, true, false }, new[] { ml[0].oneStar, ml[0].twoStar, ml[0].threeStar }.Select(g => g.activeSelf));
 		Assert.Equal(ml[1].transform.localPosition, MapLevelsController.main.iconMovement.transform.localPosition);
 
 		Start(); // no levelsInfo.dat: the shipped levels
@@ -185,7 +183,7 @@ public class MapTests
 		p.Do("key Space", "wait 0.1");
 		Assert.Equal("4", p.Label("LiveCount"));
 		Assert.Matches("^29:5[0-9]$", p.Label("LiveTimer"));
-		p.Do("click Main GetLives", "wait 1");
+		p.Do("click LivesAddBtn OnClick", "wait 1");
 		Assert.Matches("^Recharge in: 29:5[0-9]$", p.Label("RechargeLbl"));
 		p.Do("key W", "wait 1");
 		Assert.Equal(new[] { "5", "FULL" }, new[] { "LiveCount", "LiveTimer" }.Select(p.Label));
@@ -199,7 +197,7 @@ public class MapTests
 		Assert.True(Obj("MagicWheelBtn").activeSelf);
 		var rot = Comp<MagicWheelRotate>();
 		Func<float> z = () => rot.transform.rotation.eulerAngles.z;
-		p.Do("click Main MagicWhellShow", "wait 2.5");
+		p.Do("click MagicWheelBtn OnClick", "wait 2.5");
 		Assert.Equal(new[] { "MagicWheel" }, p.Popups());
 		Assert.True(rot.stopBtn.GetComponent<BoxCollider>().enabled);
 		Assert.False(rot.collectBtn.activeSelf);
@@ -207,7 +205,7 @@ public class MapTests
 		p.Do("wait 0.2");
 		Assert.NotEqual(z0, z());
 
-		p.Do("click Wheel Stop", "wait 4");
+		p.Do("click StopBtn OnClick", "wait 4");
 		Assert.False(rot.stopBtn.activeSelf);
 		Assert.True(rot.collectBtn.GetComponent<BoxCollider>().enabled);
 		z0 = z();
@@ -216,9 +214,9 @@ public class MapTests
 
 		int Wealth() => GlobalConfig.gold + Enumerable.Range(0, 8).Sum(n => GlobalConfig.booster(n));
 		int before = Wealth();
-		p.Do("click Wheel Collect", "wait 0.1");
+		p.Do("click CollectBtn OnClick", "wait 0.1");
 		Assert.NotEqual(before, Wealth());
-		Assert.False(Obj("MagicWheelBtn").activeSelf);
+		Assert.StartsWith("error: no active object", p.host.Run("click MagicWheelBtn OnClick"));
 		Assert.Equal(DateTime.Now.Day, PlayerPrefs.GetInt("Bonus_day"));
 
 		Open(new Play(dataDir: p.dir));
@@ -278,11 +276,11 @@ public class MapTests
 
 		Assert.True(Obj("BakeryBtn").activeSelf);
 		Assert.False(Obj("Bakery").activeSelf);
-		p.Do("click Main Bakery");
+		p.Do("click BakeryBtn OnClick");
 		Assert.True(Obj("Bakery").activeInHierarchy);
 
-		Start(Lv(1)); // level 15 not won: no bakery
-		Assert.False(Obj("BakeryBtn").activeSelf);
+		// level 15 not won: no bakery
+		Assert.StartsWith("error: no active object", Start(Lv(1)).host.Run("click BakeryBtn OnClick"));
 	}
 
 	[Fact]
@@ -318,5 +316,18 @@ public class MapTests
 		Assert.Equal(new[] { "Error", "Chapter can't be 0", "Ok" }, new[] { "ErrorTitle", "ErrorText", "Btn1Lbl" }.Select(p.Label));
 		p.Do("click ErrorPopUp PressBtn1");
 		Assert.Null(p.Label("ErrorText"));
+	}
+
+	// A level with no task is won by the first match: the play-test's own end popup, not the map's rating.
+	[Fact]
+	public void Job10_Constructor_PlayTestEndsWithItsPopupAndGoesBack()
+	{
+		Play p = new Play(scene: 3);
+		p.Do("wait 0.5", "type Columns 6", "type Rows 6", "type OneStar 100", "type TwoStars 200", "type ThreeStars 300", "type Moves 20", "key Space", "wait 2");
+		EndLevelTests.Move(p);
+		Assert.Equal(new[] { "PlayTestWin" }, p.Popups());
+		Assert.False(Obj("Rating").activeSelf);
+		p.Do("click WinClose OnClick", "wait 1", "key Space", "wait 0.5");
+		Assert.Equal(new[] { "popups:", "label EnableColors: 4" }, p.Show().Trim().Split('\n'));
 	}
 }

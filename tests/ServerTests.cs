@@ -78,7 +78,9 @@ public class ServerTests
 		{
 			// First session without the server: the bought booster's gold event is kept in eventsData.dat.
 			Play p = Play.Map(levels);
-			p.Do("click MapLevel1 Click", "wait 1", "click PlayLevel Stripped", "wait 0.5", "click BoosterShop Buy", "wait 0.5");
+			PlayerPrefs.SetInt("Level_10", 1);
+			PlayerPrefs.SetInt("Tutorial_1", 1);
+			p.Do("click MapLevel1 Click", "wait 1", "click PreBooster1 OnClick", "wait 0.5", "click BoosterShop Buy", "wait 0.5");
 			Assert.Equal(90, GlobalConfig.gold);
 			Assert.Contains("-30", File.ReadAllText(Path.Combine(p.dir, "eventsData.dat")));
 
@@ -91,18 +93,31 @@ public class ServerTests
 
 			// A purchase answers with the server's gold (1000 were added there meanwhile).
 			Give(s, SignIn(s, File.ReadAllText(Path.Combine(p.dir, "deviceId")).Trim()), 1000);
-			p.Do("click MapLevel1 Click", "wait 1", "click PlayLevel Package", "wait 0.5", "click BoosterShop Buy", "wait 0.5");
+			p.Do("click MapLevel1 Click", "wait 1", "click PreBooster2 OnClick", "wait 0.5", "click BoosterShop Buy", "wait 0.5");
 			Assert.Equal(1045, (int)Player(s, token)["moneyHard"]);
 			Assert.Equal(1045, GlobalConfig.gold);
 
 			// An unknown token: the game signs in again and the event still arrives.
 			GlobalConfig.tokenInfo.id = "garbage";
-			p.Do("click PlayLevel Bomb", "wait 0.5", "click BoosterShop Buy", "wait 0.5");
+			p.Do("click PreBooster3 OnClick", "wait 0.5", "click BoosterShop Buy", "wait 0.5");
 			Assert.Equal(985, (int)Player(s, token)["moneyHard"]);
 			Assert.Equal(985, GlobalConfig.gold);
 			Assert.NotEqual("garbage", GlobalConfig.tokenInfo.id);
 		}
 		finally { s.Stop(); }
+	}
+
+	// Without GAME_SERVER_URL the game is offline: a booster for gold shows ConnectionLost and spends nothing.
+	[Fact]
+	public void OfflineNothingIsSoldForGold()
+	{
+		Play p = Play.Map(levels, null);
+		PlayerPrefs.SetInt("Level_10", 1);
+		PlayerPrefs.SetInt("Tutorial_1", 1);
+		p.Do("click MapLevel1 Click", "wait 1", "click PreBooster1 OnClick", "wait 1.5");
+		Assert.Equal(new[] { "ConnectionLost" }, p.Popups());
+		Assert.Equal(120, GlobalConfig.gold);
+		Assert.Equal(0, GlobalConfig.booster(5));
 	}
 
 	[Fact]

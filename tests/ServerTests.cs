@@ -17,11 +17,22 @@ public class ServerTests
 	static readonly string levels = Play.Levels(Play.Level(1, filler), Play.Level(2, filler), Play.Level(3, filler),
 		Play.Level(16, new[] { "# P B P B", "P B P B P", "B P B P B", "P B P B P", "B P B P R" }, sandbox: true));
 
-	static Server Serve()
+	// The server stand-in with these levels and, given, a players file (players kept from before).
+	static Server Serve(string players = null)
 	{
-		string f = Path.Combine(Play.NewDir(), "levels.json");
-		File.WriteAllText(f, levels);
-		return new Server(0, f);
+		string d = Play.NewDir();
+		File.WriteAllText(Path.Combine(d, "levels.json"), levels);
+		if (players != null)
+			File.WriteAllText(Path.Combine(d, "players.json"), players);
+		return new Server(0, Path.Combine(d, "levels.json"), players == null ? null : Path.Combine(d, "players.json"));
+	}
+
+	// A data folder whose device id is the one given.
+	static string Phone(string deviceId)
+	{
+		string dir = Play.NewDir();
+		File.WriteAllText(Path.Combine(dir, "deviceId"), deviceId);
+		return dir;
 	}
 
 	static JsonNode Call(string url, params string[] form)
@@ -36,36 +47,26 @@ public class ServerTests
 	static void Give(Server s, string token, int gold) =>
 		Call(s.Url + "/api/players/syncEventLog?access_token=" + token, "eventLog", "[{\"type\":4,\"props\":{\"amount\":" + gold + "}}]");
 
-	// Level points have no endpoint (the game never sends them): seeded into the stand-in's player as its data would hold them.
-	static void Points(Server s, int playerId, params int[] points)
-	{
-		s.players.First(p => (int)p["id"] == playerId)["levelPoints"] = new JsonArray(points.Select(x => (JsonNode)x).ToArray());
-	}
-
 	static GameObject Obj(string name) => Play.Obj(name);
 	static int MapLevels() => MapLevelsController.main.mapLevels.Count;
 
 	[Fact]
 	public void StartSignsInAndTakesProgressGoldAndLevelsFromServer()
 	{
-		Server s = Serve();
+		Server s = Serve("[{\"deviceId\":\"phone-1\",\"moneyHard\":500,\"levelPoints\":[700,150]}]");
 		try
 		{
-			string dir = Play.NewDir();
-			File.WriteAllText(Path.Combine(dir, "deviceId"), "phone-1");
-			string token = SignIn(s, "phone-1");
-			Give(s, token, 380);
-			Points(s, (int)Player(s, token)["id"], 4000, 2500);
-
+			string dir = Phone("phone-1");
 			Play p = new Play(0, null, s.Url, dataDir: dir);
 			p.Do("wait 0.5");
 			Assert.Equal(500, GlobalConfig.gold);
-			Assert.Equal(4000, PlayerPrefs.GetInt("Level_0"));
-			Assert.Equal(2500, PlayerPrefs.GetInt("Level_1"));
+			Assert.Equal(700, PlayerPrefs.GetInt("Level_0"));
+			Assert.Equal(150, PlayerPrefs.GetInt("Level_1"));
 			p.Do("click PreLoader StartLoadData", "wait 0.5");
 			Assert.Equal("500", p.Label("Gold"));
 			Assert.Equal(3, JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "levelsInfo.dat"))).AsArray().Count);
-			Assert.Equal(3, MapLevels());
+			Assert.Equal(new[] { "map MapLevel1: open, stars 3", "map MapLevel2: open, stars 1", "map MapLevel3: open, stars 0" },
+				p.Show().Split('\n').Where(l => l.StartsWith("map ")));
 		}
 		finally { s.Stop(); }
 	}
@@ -123,13 +124,13 @@ public class ServerTests
 	[Fact]
 	public void FacebookLoginSendsProfileAndTakesServerProgress()
 	{
-		Server s = Serve();
+		Server s = Serve("[{\"facebookId\":\"" + Facebook.Unity.FB.testUserId + "\",\"moneyHard\":500,\"levelPoints\":[3000,1500]}]");
 		try
 		{
 			Play p = new Play(0, null, s.Url);
 			p.Do("wait 0.5");
 			string token = GlobalConfig.tokenInfo.id;
-			Points(s, GlobalConfig.tokenInfo.playerId, 3000, 1500);
+			Assert.Equal(120, GlobalConfig.gold);
 			PlayerPrefs.SetInt("Level_4", 777);
 			p.Do("click PreLoader FBLogin", "wait 0.5");
 			JsonNode player = Player(s, token);
@@ -137,7 +138,13 @@ public class ServerTests
 			Assert.Equal("Player", (string)player["lastname"]);
 			Assert.Equal("tester@example.com", (string)player["email"]);
 			Assert.Equal(new[] { 3000, 1500, 0 }, new[] { 0, 1, 4 }.Select(i => PlayerPrefs.GetInt("Level_" + i)));
+			Assert.Equal(500, GlobalConfig.gold);
 			Assert.Equal(3, MapLevels());
+
+			// The login is kept: the next start goes past the pre-loader by itself.
+			new Play(0, null, s.Url, dataDir: p.dir).Do("wait 0.5");
+			Assert.Equal(3, MapLevels());
+			Assert.Contains(EngineHost.Roots(), g => g.name == "Main");
 		}
 		finally { s.Stop(); }
 	}
@@ -145,14 +152,13 @@ public class ServerTests
 	[Fact]
 	public void ReserDataResetsLocalAndServerDataAndQuits()
 	{
-		Server s = Serve();
+		Server s = Serve("[{\"deviceId\":\"phone-2\",\"moneyHard\":500,\"levelPoints\":[3000]}]");
 		try
 		{
-			Play p = Play.Map(null, s.Url);
+			Play p = new Play(0, null, s.Url, dataDir: Phone("phone-2"));
+			p.Do("wait 0.5", "click PreLoader StartLoadData", "wait 0.5");
 			string token = GlobalConfig.tokenInfo.id;
-			Give(s, token, 380);
-			Points(s, GlobalConfig.tokenInfo.playerId, 3000);
-			PlayerPrefs.SetInt("Level_0", 3000);
+			Assert.Equal((500, 3000), (GlobalConfig.gold, PlayerPrefs.GetInt("Level_0")));
 			p.Do("click Main ReserData");
 			Assert.True(p.host.Quit);
 			Assert.False(PlayerPrefs.HasKey("Level_0"));

@@ -1,5 +1,7 @@
-// Stand-in for the Facebook SDK (sign-in service): one local test user signs in; app events are logged.
+// Stand-in for the Facebook SDK (sign-in service): one local test user signs in, and stays signed in between starts
+// (a file in Application.persistentDataPath, as the SDK keeps its login); app events are logged.
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -31,16 +33,23 @@ namespace Facebook.Unity
 	{
 		public static string testUserId = "10000000000001", testUserEmail = "tester@example.com", testUserFirstName = "Test", testUserLastName = "Player";
 		public static bool IsInitialized, IsLoggedIn;
+		static string LoginFile => Path.Combine(Application.persistentDataPath, "facebookLogin");
 
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
 		{
 			IsInitialized = true;
+			IsLoggedIn = File.Exists(LoginFile);
 			onInitComplete?.Invoke();
 		}
-		public static void LogOut() => IsLoggedIn = false;
+		public static void LogOut()
+		{
+			IsLoggedIn = false;
+			File.Delete(LoginFile);
+		}
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			IsLoggedIn = true;
+			File.WriteAllText(LoginFile, testUserId);
 			callback(new Result { RawResult = $$"""{"access_token":"local-{{testUserId}}","user_id":"{{testUserId}}"}""" });
 		}
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)

@@ -10,8 +10,6 @@ using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace GameServer
 {
 	public class Server
@@ -19,18 +17,31 @@ namespace GameServer
 		readonly HttpListener listener = new HttpListener();
 		readonly object sync = new object();
 		readonly List<JsonObject> levels = new List<JsonObject>();
-		internal readonly List<JsonObject> players = new List<JsonObject>();
+		readonly List<JsonObject> players = new List<JsonObject>();
 		readonly Dictionary<string, int> devices = new Dictionary<string, int>();      // deviceId -> device number
 		readonly Dictionary<int, JsonObject> devicePlayer = new Dictionary<int, JsonObject>();
 		readonly Dictionary<string, int> tokens = new Dictionary<string, int>();       // token -> device number
 		readonly Dictionary<string, JsonObject> facebook = new Dictionary<string, JsonObject>();
 		public string Url { get; private set; }
 
-		public Server(int port, string levelsFile)
+		// playersFile (optional): players kept from before, [{deviceId or facebookId, moneyHard, levelPoints}], handed on
+		// when that device signs in or that Facebook id is connected.
+		public Server(int port, string levelsFile, string playersFile = null)
 		{
 			if (levelsFile != null && File.Exists(levelsFile))
 				foreach (JsonNode l in JsonNode.Parse(File.ReadAllText(levelsFile)).AsArray())
 					levels.Add(l.AsObject());
+			if (playersFile != null)
+				foreach (JsonNode e in JsonNode.Parse(File.ReadAllText(playersFile)).AsArray())
+				{
+					JsonObject player = NewPlayer();
+					player["moneyHard"] = (int?)e["moneyHard"] ?? 120;
+					player["levelPoints"] = e["levelPoints"]?.DeepClone() ?? new JsonArray();
+					if (e["deviceId"] != null)
+						AddDevice((string)e["deviceId"], player);
+					if (e["facebookId"] != null)
+						facebook[(string)e["facebookId"]] = player;
+				}
 			if (port == 0)
 			{
 				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -101,6 +112,28 @@ namespace GameServer
 			return DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
 		}
 
+		JsonObject NewPlayer()
+		{
+			JsonObject player = new JsonObject
+			{
+				["firstname"] = "", ["lastname"] = "", ["gender"] = "", ["country"] = "", ["email"] = "",
+				["level"] = 0, ["chapter"] = 0, ["moneyHard"] = 120, ["moneySoft"] = 0, ["lastLogin"] = Now(),
+				["isDev"] = false, ["adViews"] = 0, ["paymentCount"] = 0, ["paymentAmount"] = 0,
+				["levelPoints"] = new JsonArray(), ["isRemoved"] = false, ["id"] = players.Count + 1,
+				["parentId"] = 0, ["deviceIds"] = new JsonArray()
+			};
+			players.Add(player);
+			return player;
+		}
+
+		int AddDevice(string deviceId, JsonObject player)
+		{
+			int device = devices[deviceId] = devices.Count + 1;
+			devicePlayer[device] = player;
+			player["deviceIds"].AsArray().Add(device);
+			return device;
+		}
+
 		string Handle(HttpListenerRequest req, ref int status)
 		{
 			string path = req.Url.AbsolutePath.TrimEnd('/'), token = req.QueryString["access_token"] ?? "";
@@ -114,18 +147,7 @@ namespace GameServer
 				case "POST /api/players/authDevice":
 					string deviceId = form.GetValueOrDefault("deviceId", "");
 					if (!devices.TryGetValue(deviceId, out device))
-					{
-						devices[deviceId] = device = devices.Count + 1;
-						players.Add(player = new JsonObject
-						{
-							["firstname"] = "", ["lastname"] = "", ["gender"] = "", ["country"] = "", ["email"] = "",
-							["level"] = 0, ["chapter"] = 0, ["moneyHard"] = 120, ["moneySoft"] = 0, ["lastLogin"] = Now(),
-							["isDev"] = false, ["adViews"] = 0, ["paymentCount"] = 0, ["paymentAmount"] = 0,
-							["levelPoints"] = new JsonArray(), ["isRemoved"] = false, ["id"] = players.Count + 1,
-							["parentId"] = 0, ["deviceIds"] = new JsonArray(device)
-						});
-						devicePlayer[device] = player;
-					}
+						device = AddDevice(deviceId, NewPlayer());
 					player = devicePlayer[device];
 					player["lastLogin"] = Now();
 					token = Convert.ToHexString(Guid.NewGuid().ToByteArray()).ToLowerInvariant();
@@ -152,14 +174,11 @@ namespace GameServer
 						owner["deviceIds"].AsArray().Add(device);
 						devicePlayer[device] = player = owner;
 					}
-					else
-					{
-						JsonNode profile = JsonNode.Parse(form.GetValueOrDefault("profile", "{}"));
-						facebook[fbId] = player;
-						player["firstname"] = profile["first_name"]?.ToString() ?? "";
-						player["lastname"] = profile["last_name"]?.ToString() ?? "";
-						player["email"] = profile["email"]?.ToString() ?? "";
-					}
+					facebook[fbId] = player;
+					JsonNode profile = JsonNode.Parse(form.GetValueOrDefault("profile", "{}"));
+					player["firstname"] = profile["first_name"]?.ToString() ?? "";
+					player["lastname"] = profile["last_name"]?.ToString() ?? "";
+					player["email"] = profile["email"]?.ToString() ?? "";
 					return player.ToJsonString();
 				case "POST /api/players/truncateMe":
 					player["levelPoints"] = new JsonArray();
@@ -212,7 +231,7 @@ namespace GameServer
 
 		static void Main(string[] args)
 		{
-			Server server = new Server(args.Length > 0 ? int.Parse(args[0]) : 5080, args.Length > 1 ? args[1] : FindLevels());
+			Server server = new Server(args.Length > 0 ? int.Parse(args[0]) : 5080, args.Length > 1 ? args[1] : FindLevels(), args.Length > 2 ? args[2] : null);
 			Console.WriteLine(server.Url);
 			Thread.Sleep(Timeout.Infinite);
 		}

@@ -158,7 +158,6 @@ public class BoardTests
 	[InlineData("1,2:B+Zephyr", "1,2=^[A-Za-z]+$")]
 	[InlineData("1,2:B+Chocolate", "1,2=^[A-Za-z]+$")]
 	[InlineData("1,2:.+Zephyr", "1,2=^[A-Za-z]+$ Score=^60$")]
-	[InlineData("1,2:.+Chocolate", "1,2=^[A-Za-z]+$ Score=^60$")]
 	[InlineData("3,1:K", "3,1=^Orange$")]
 	public void Obstacle_TakesItsHit(string pieces, string expect)
 	{

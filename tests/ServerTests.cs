@@ -20,11 +20,11 @@ public class ServerTests
 	// The server stand-in with these levels and, given, a players file (players kept from before).
 	static Server Serve(string players = null)
 	{
-		string d = Play.NewDir();
-		File.WriteAllText(Path.Combine(d, "levels.json"), levels);
-		if (players != null)
-			File.WriteAllText(Path.Combine(d, "players.json"), players);
-		return new Server(0, Path.Combine(d, "levels.json"), players == null ? null : Path.Combine(d, "players.json"));
+		string d = Play.NewDir(), f = Path.Combine(d, "levels.json"), pf = players == null ? null : Path.Combine(d, "players.json");
+		File.WriteAllText(f, levels);
+		if (pf != null)
+			File.WriteAllText(pf, players);
+		return new Server(0, f, pf);
 	}
 
 	// A data folder whose device id is the one given.

@@ -130,7 +130,7 @@ public class BoardTests
 	[InlineData("2,2:Db 2,1:R 0,4:R 1,3:R 4,0:R", "drag 2,2 2,1", "xoooo/oxooo/ooxoo/ooxoo/oooox")]
 	[InlineData("1,1:Ph 2,1:Rv", "drag 1,1 2,1", "oxooo/oxooo/oxooo/xxxxx/oxooo")]
 	[InlineData("2,2:Pp 2,3:Rp", "drag 2,2 2,3", "xxxxxo/xxxxxo/xxxxxo/xxxxxo/xxxxxo/oooooo")]
-	[InlineData("2,2:Ph 2,3:Rp", "drag 2,2 2,3", "oooooo/xxxxxx/xxxxxx/xxxxxx/oooooo/oooooo")]
+	[InlineData("2,2:Ph 2,3:Rp 5,2:B+Marmalade", "drag 2,2 2,3", "oooooo/xxxxxx/xxxxxx/xxxxxx/oooooo/oooooo")]
 	[InlineData("2,2:Db 3,2:Db", "drag 2,2 3,2", "xxxxx/xxxxx/xxxxx/xxxxx/xxxxx")]
 	[InlineData("2,2:DT 3,2:DT", "drag 2,2 3,2", "xxxxx/xxxxx/xxxxx/xxxxx/xxxxx")]
 	public void Special_ClearsItsArea(string pieces, string drag, string hits)
@@ -220,7 +220,8 @@ public class BoardTests
 		AssertStill();
 	}
 
-	// The fall lines up Red at 1,1 2,1 3,1: a cascade, worth twice the swap's match (match3multiplier 2), in the next wave.
+	// The fall lines up Red at 1,1 2,1 3,1: a cascade, worth twice the swap's match (match3multiplier 2), in the next wave;
+	// once the board is still, the multiplier is back to 1 (a booster's turn starts from it).
 	[Fact]
 	public void Cascade_ScoresMoreThanTheFirstMatch()
 	{
@@ -231,6 +232,7 @@ public class BoardTests
 		Assert.Equal(75, p.Int("Score"));
 		p.Do("wait 5");
 		AssertStill();
+		Assert.Equal(1, LevelController.main.match3multiplier);
 	}
 
 	// The filler has no possible move: it is re-coloured (special elements kept) into a board with a move and no match.

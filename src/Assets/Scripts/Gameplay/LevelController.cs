@@ -236,6 +236,7 @@ public class LevelController : MonoBehaviour
 		}
 		congratulationSprite.CheckForCongratulation(score - turnScore);
 		lollipop = teeth = superhand = false;
+		match3multiplier = 1;
 		stripedElementsDestr = new List<Element>();
 		hud.Init();
 		if (Won())
@@ -456,6 +457,7 @@ public class LevelController : MonoBehaviour
 				bool horizontal = other == MatchShape.HorizontalStripped;
 				el.comboType = horizontal ? ComboType.PackageVsHorizontalStripped : ComboType.PackageVsVerticalStripped;
 				area = horizontal ? Area(el.square, 100, 1) : Area(el.square, 1, 100);
+				striped.AddRange(area);
 				fxController.Spawn(horizontal ? 9 : 10, el.square.column, el.square.row, Help.getScoreColor(el.testColor), null, LevelConfig.columns, LevelConfig.columns, LevelConfig.rows, LevelConfig.rows);
 			}
 			else if (shape == MatchShape.BigT && other == MatchShape.BigT)

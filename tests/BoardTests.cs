@@ -285,4 +285,13 @@ public class BoardTests
 		Assert.Equal("1", p.Label("Task2Lbl"));
 		Assert.Equal("2", p.Label("Task3Lbl"));
 	}
+
+	// The areas set off are made unique: a null counts once and what follows it stays.
+	[Fact]
+	public void RemoveDuplicates_KeepsOneOfEach()
+	{
+		System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string> { "a", null, "b", "a", null, "c" };
+		Help.RemoveDuplicates(list);
+		Assert.Equal(new[] { "a", null, "b", "c" }, list);
+	}
 }

@@ -67,6 +67,17 @@ public class ServerTests
 			Assert.Equal(3, JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "levelsInfo.dat"))).AsArray().Count);
 			Assert.Equal(new[] { "map MapLevel1: open, stars 3", "map MapLevel2: open, stars 1", "map MapLevel3: open, stars 0" },
 				p.Show().Split('\n').Where(l => l.StartsWith("map ")));
+
+			// The next start signs in, then its player info request fails: the start goes on with what the phone holds.
+			p = new Play(0, null, s.Url, dataDir: dir);
+			s.Stop();
+			TextWriter log = Console.Error;
+			StringWriter err = new StringWriter();
+			Console.SetError(err);
+			try { p.Do("wait 0.5"); }
+			finally { Console.SetError(log); }
+			Assert.DoesNotContain("Exception", err.ToString());
+			Assert.Equal(500, GlobalConfig.gold);
 		}
 		finally { s.Stop(); }
 	}
@@ -132,6 +143,15 @@ public class ServerTests
 			string token = GlobalConfig.tokenInfo.id;
 			Assert.Equal(120, GlobalConfig.gold);
 			PlayerPrefs.SetInt("Level_4", 777);
+
+			// A connect that the server refuses (a token it doesn't know) changes nothing on the phone.
+			PreLoader preLoader = Obj("PreLoader").GetComponent<PreLoader>();
+			preLoader.tokenInfo.id = "garbage";
+			p.Do("click PreLoader FBLogin", "wait 0.5");
+			Assert.Equal(777, PlayerPrefs.GetInt("Level_4"));
+			Assert.Equal(120, GlobalConfig.gold);
+			preLoader.tokenInfo.id = token;
+
 			p.Do("click PreLoader FBLogin", "wait 0.5");
 			JsonNode player = Player(s, token);
 			Assert.Equal("Test", (string)player["firstname"]);

@@ -166,7 +166,7 @@ public class MainController : MonoBehaviour
         PlayerPrefs.SetInt("Level_" + GlobalConfig.lastLevelId, 100000);
         MapLevelsController.main.mapLevels[GlobalConfig.lastLevelId].bestScore = 100000;
         MapLevelsController.main.Init();
-        if (MapLevelsController.main.mapLevels[GlobalConfig.lastLevelId + 1].bestScore == 0)
+        if (GlobalConfig.lastLevelId + 1 < MapLevelsController.main.mapLevels.Count && MapLevelsController.main.mapLevels[GlobalConfig.lastLevelId + 1].bestScore == 0)
         {
             MapLevelsController.main.iconMovement.MoveIcon(GlobalConfig.lastLevelId + 1);
         }

@@ -171,6 +171,9 @@ public class PreLoader : MonoBehaviour {
 		WWW www = new WWW (url);
 		yield return www;
 
+		if (www.error != null || string.IsNullOrEmpty (www.text))
+			yield break;
+
 		GlobalConfig.conectInfo = JsonUtility.FromJson<ConectInfo> (www.text);
 
 		Debug.LogError (www.text);
@@ -187,6 +190,7 @@ public class PreLoader : MonoBehaviour {
 
 		if (!GlobalConfig.conectInfo.authorized) 
 		{
+			yield return new WaitForSeconds (5f);
 			TryTakeToken ("GetPlayerInfo");
 		}
 	}
@@ -303,6 +307,9 @@ public class PreLoader : MonoBehaviour {
         yield return www.Send();
 
         Debug.Log(www.downloadHandler.text);
+
+        if (www.error != null || string.IsNullOrEmpty(www.downloadHandler.text) || www.downloadHandler.text.StartsWith("{\"error\""))
+            yield break;
 
         GlobalConfig.conectInfo.player = JsonUtility.FromJson<Player>(www.downloadHandler.text);
 

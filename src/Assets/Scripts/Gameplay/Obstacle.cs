@@ -87,7 +87,7 @@ public class Obstacle : MonoBehaviour
 			this.hp--;
 			if (this.square.element != null)
 			{
-				this.square.element.obstacleScore = Help.getObstacleScore(this.obstacleType, this.hp);
+				this.square.element.obstacleScore += Help.getObstacleScore(this.obstacleType, this.hp);
 			}
 			else
 			{

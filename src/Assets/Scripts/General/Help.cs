@@ -85,7 +85,7 @@ public class Help : MonoBehaviour {
 						isDuplicated = true;
 					}
 				}
-				else {
+				else if (list[i] == null && list[j] == null) {
 					isDuplicated = true;
 				}
 				j++;

@@ -12,15 +12,15 @@ public class CongratulationSprite : MonoBehaviour {
 
 
 	public void CheckForCongratulation(int scorePerOneTurn){
-		if (scorePerOneTurn >= 1250 && scorePerOneTurn < 2749 && !bCongratulation [0]) {
+		if (scorePerOneTurn >= 1250 && scorePerOneTurn < 2750 && !bCongratulation [0]) {
 			setCongratulationToTrue (0);
 			congratulationSprite.AnimationState.SetAnimation(0, "good", false);
 			soundId = 18;
-		} else if (scorePerOneTurn >= 2750 && scorePerOneTurn < 3799 && !bCongratulation [1]) {
+		} else if (scorePerOneTurn >= 2750 && scorePerOneTurn < 3800 && !bCongratulation [1]) {
 			setCongratulationToTrue (1);
 			congratulationSprite.AnimationState.SetAnimation(0, "nice", false);
 			soundId = 19;
-		} else if (scorePerOneTurn >= 3800 && scorePerOneTurn < 4249 && !bCongratulation [2]) {
+		} else if (scorePerOneTurn >= 3800 && scorePerOneTurn < 4250 && !bCongratulation [2]) {
 			setCongratulationToTrue (2);
 			congratulationSprite.AnimationState.SetAnimation(0, "wow", false);
 			soundId = 20;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -290,7 +291,7 @@ public class BoardTests
 	[Fact]
 	public void RemoveDuplicates_KeepsOneOfEach()
 	{
-		System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string> { "a", null, "b", "a", null, "c" };
+		List<string> list = new List<string> { "a", null, "b", "a", null, "c" };
 		Help.RemoveDuplicates(list);
 		Assert.Equal(new[] { "a", null, "b", "c" }, list);
 	}

@@ -282,7 +282,7 @@ public class LevelAi : MonoBehaviour {
 		posibleChocolate[n].obstacleTop.obstacleType = ObstacleType.Chocolate;
 		posibleChocolate[n].obstacleTop.Init();
 		PoolObjects.main.RemovePoolObject(posibleChocolate[n].element.poolObject);
-		posibleChocolate[n].element.testColor = posibleChocolate[n].element.elementColor;
+		posibleChocolate[n].element.listedColor = posibleChocolate[n].element.elementColor;
 		posibleChocolate[n].element.ElementColorRemove();
 		posibleChocolate[n].element = null;
 	}

@@ -38,7 +38,7 @@ public class LevelTask : MonoBehaviour {
 		if(canAnim)
 		{
 			canAnim = false;
-			PlayBurst.PlBurst.PlayBrst(gameObject.transform.position);
+			PlayBurst.main.Play(gameObject.transform.position);
 			iTween.PunchScale (gameObject, iTween.Hash ("amount",new Vector3 (0.3f, 0.3f,0), "time", 1f,"islocal", true,"easetype",iTween.EaseType.linear,"oncomplete","SetAnimT"));
 		}
 	}

@@ -27,7 +27,7 @@ public class LevelController : MonoBehaviour
 	public List<Element> elementsForDestr;
 	public List<Square> obstacleForDestr;
 	public List<Element> stripedElementsDestr;
-	public List<Obstacle> multiplayerRestorZephyr;
+	public List<Obstacle> multilayerRestorZephyr;
 	public List<int> colorsForBomb;
 	public List<Task> tasks;
 
@@ -72,7 +72,7 @@ public class LevelController : MonoBehaviour
 		elementsForDestr = new List<Element>();
 		obstacleForDestr = new List<Square>();
 		stripedElementsDestr = new List<Element>();
-		multiplayerRestorZephyr = new List<Obstacle>();
+		multilayerRestorZephyr = new List<Obstacle>();
 		colorsForBomb = new List<int>();
 	}
 
@@ -177,7 +177,7 @@ public class LevelController : MonoBehaviour
 		return true;
 	}
 
-	public void StarMatch(bool turn)
+	public void StartMatch(bool turn)
 	{
 		if (turn)
 		{
@@ -224,7 +224,7 @@ public class LevelController : MonoBehaviour
 			yield return StartCoroutine(Refill());
 			again = Cascade() || destrEvents.Count != 0;
 		}
-		foreach (Obstacle o in multiplayerRestorZephyr.ToArray())
+		foreach (Obstacle o in multilayerRestorZephyr.ToArray())
 			o.CheckMultilayerRestorZephyr();
 		foreach (Square sq in squares)
 		{
@@ -400,7 +400,7 @@ public class LevelController : MonoBehaviour
 	{
 		int c = el.square.column;
 		int r = el.square.row;
-		Color32 color = Help.getScoreColor(el.testColor);
+		Color32 color = Help.getScoreColor(el.listedColor);
 		if (shape == MatchShape.HorizontalStripped)
 			fxController.Spawn(2, c, r, color, null, LevelConfig.columns - 1 - c, c, 0, 0);
 		if (shape == MatchShape.VerticalStripped)
@@ -450,7 +450,7 @@ public class LevelController : MonoBehaviour
 			{
 				el.comboType = other == MatchShape.Package ? ComboType.Package : ComboType.PackageVsLittleT;
 				area = Area(el.square, 2, 2);
-				fxController.Spawn(5, el.square.column, el.square.row, Help.getScoreColor(el.testColor));
+				fxController.Spawn(5, el.square.column, el.square.row, Help.getScoreColor(el.listedColor));
 			}
 			else if (shape == MatchShape.Package && (other == MatchShape.HorizontalStripped || other == MatchShape.VerticalStripped))
 			{
@@ -458,7 +458,7 @@ public class LevelController : MonoBehaviour
 				el.comboType = horizontal ? ComboType.PackageVsHorizontalStripped : ComboType.PackageVsVerticalStripped;
 				area = horizontal ? Area(el.square, 100, 1) : Area(el.square, 1, 100);
 				striped.AddRange(area);
-				fxController.Spawn(horizontal ? 9 : 10, el.square.column, el.square.row, Help.getScoreColor(el.testColor), null, LevelConfig.columns, LevelConfig.columns, LevelConfig.rows, LevelConfig.rows);
+				fxController.Spawn(horizontal ? 9 : 10, el.square.column, el.square.row, Help.getScoreColor(el.listedColor), null, LevelConfig.columns, LevelConfig.columns, LevelConfig.rows, LevelConfig.rows);
 			}
 			else if (shape == MatchShape.BigT && other == MatchShape.BigT)
 			{
@@ -468,10 +468,10 @@ public class LevelController : MonoBehaviour
 			else
 			{
 				Element second = de.second;
-				area = ShapeArea(el, mainShape, second.testColor);
+				area = ShapeArea(el, mainShape, second.listedColor);
 				if (Stripe(mainShape))
 					striped.AddRange(area);
-				List<Square> secondArea = ShapeArea(second, secondShape, el.testColor);
+				List<Square> secondArea = ShapeArea(second, secondShape, el.listedColor);
 				if (Stripe(secondShape))
 					striped.AddRange(secondArea);
 				area.AddRange(secondArea);
@@ -498,7 +498,7 @@ public class LevelController : MonoBehaviour
 			if (sq.element != null && sq.element.elementEvent != ElementEvent.OnDestroy)
 			{
 				sq.element.scoreforcombo = scoreforcombo;
-				sq.element.test = 1;
+				sq.element.blastHit = 1;
 			}
 			sq.Destr();
 		}

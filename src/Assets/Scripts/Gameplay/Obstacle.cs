@@ -62,7 +62,7 @@ public class Obstacle : MonoBehaviour
 		yield return new WaitForSeconds(0.87f);
 		this.Destr();
 		yield return new WaitForSeconds(0.34f);
-		LevelController.main.StarMatch(false);
+		LevelController.main.StartMatch(false);
 		yield break;
 	}
 
@@ -74,7 +74,7 @@ public class Obstacle : MonoBehaviour
 		}
 		if (this.obstacleType == ObstacleType.MultilayerRestorZephyr)
 		{
-			this.cmrzbool = true;
+			this.hitThisTurn = true;
 		}
 		if (this.obstacleType == ObstacleType.Chocolate)
 		{
@@ -146,7 +146,7 @@ public class Obstacle : MonoBehaviour
 				SoundController.main.Init(8);
 				LevelController.main.fxController.Spawn(17, this.square.column, this.square.row, Help.getScoreColor(ElementColor.BlackGrille), null, 0, 0, 0, 0);
 				LevelController.main.TasksMinus(17, 0);
-				LevelController.main.multiplayerRestorZephyr.Remove(this);
+				LevelController.main.multilayerRestorZephyr.Remove(this);
 			}
 			this.obstacleType = ObstacleType.None;
 			this.Init();
@@ -196,16 +196,16 @@ public class Obstacle : MonoBehaviour
 
 	public void CheckMultilayerRestorZephyr()
 	{
-		if (this.cmrzbool)
+		if (this.hitThisTurn)
 		{
-			this.cmrz = 0;
-			this.cmrzbool = false;
+			this.turnsWithoutHit = 0;
+			this.hitThisTurn = false;
 			return;
 		}
-		this.cmrz++;
-		if (this.cmrz == 4)
+		this.turnsWithoutHit++;
+		if (this.turnsWithoutHit == 4)
 		{
-			this.cmrz = 0;
+			this.turnsWithoutHit = 0;
 			if (this.hp != 5)
 			{
 				this.hp++;
@@ -230,7 +230,7 @@ public class Obstacle : MonoBehaviour
 
 	public List<UISprite> layers;
 
-	public int cmrz;
+	public int turnsWithoutHit;
 
-	public bool cmrzbool;
+	public bool hitThisTurn;
 }

@@ -23,7 +23,7 @@ public class PoolObject : MonoBehaviour
 		this.element.list = new List<Element>();
 		this.element.Scale(new Vector3(1f, 1f, 1f), 0f);
 		this.element.scoreLabel.gameObject.SetActive(false);
-		this.element.test = 0;
+		this.element.blastHit = 0;
 	}
 
 	public void Destr()

@@ -30,9 +30,9 @@ public class Square : MonoBehaviour
 		this.obstacleTop.Init();
 		if (this.obstacleTop.obstacleType == ObstacleType.MultilayerRestorZephyr)
 		{
-			this.obstacleTop.cmrz = 0;
-			this.obstacleTop.cmrzbool = false;
-			LevelController.main.multiplayerRestorZephyr.Add(this.obstacleTop);
+			this.obstacleTop.turnsWithoutHit = 0;
+			this.obstacleTop.hitThisTurn = false;
+			LevelController.main.multilayerRestorZephyr.Add(this.obstacleTop);
 		}
 		if (!this.CantSpawn())
 		{
@@ -91,7 +91,7 @@ public class Square : MonoBehaviour
 	public void CheckFalling(int t)
 	{
 		int n = -1;
-		int num = 0;
+		int delay = 0;
 		for (int i = this.row + t; i > this.row; i--)
 		{
 			if (i < LevelConfig.rows)
@@ -107,14 +107,14 @@ public class Square : MonoBehaviour
 					square.element.Init(false);
 					this.element.poolObject.transform.localPosition = square.transform.localPosition;
 					n = (int)((square.element.poolObject.transform.localPosition.y + (float)LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - (float)square.row);
-					square.element.Move(square.transform.localPosition, n, num, "EndFallingAndRemove", false);
-					num += (int)((square.element.poolObject.transform.localPosition.y + (float)LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - (float)square.row) - 1;
+					square.element.Move(square.transform.localPosition, n, delay, "EndFallingAndRemove", false);
+					delay += (int)((square.element.poolObject.transform.localPosition.y + (float)LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - (float)square.row) - 1;
 					square.element = null;
 				}
 			}
 		}
 		n = (int)((this.element.poolObject.transform.localPosition.y + (float)LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - (float)this.element.square.row);
-		this.element.Move(this.element.square.transform.localPosition, n, num, "EndMove", false);
+		this.element.Move(this.element.square.transform.localPosition, n, delay, "EndMove", false);
 	}
 
 	public bool CanGen(int elcolor)

@@ -6,7 +6,7 @@ public class SquaresController : MonoBehaviour
 {
 	public void Init()
 	{
-		LevelController.main.multiplayerRestorZephyr = new List<Obstacle>();
+		LevelController.main.multilayerRestorZephyr = new List<Obstacle>();
 		for (int i = 0; i < LevelConfig.rows; i++)
 		{
 			for (int j = 0; j < LevelConfig.columns; j++)
@@ -47,7 +47,7 @@ public class SquaresController : MonoBehaviour
 		{
 			for (int j = 0; j < LevelConfig.rows; j++)
 			{
-				int num = 8;
+				int color = 8;
 				if (this.activeSquares[Help.getXY(i, j)].getColor() == 8)
 				{
 					do
@@ -62,20 +62,20 @@ public class SquaresController : MonoBehaviour
 									{
 										do
 										{
-											num = UnityEngine.Random.Range(2, LevelConfig.enableColors);
+											color = UnityEngine.Random.Range(2, LevelConfig.enableColors);
 										}
-										while (i >= 2 && this.activeSquares[Help.getXY(i - 1, j)].getColor() == num && this.activeSquares[Help.getXY(i - 2, j)].getColor() == num);
+										while (i >= 2 && this.activeSquares[Help.getXY(i - 1, j)].getColor() == color && this.activeSquares[Help.getXY(i - 2, j)].getColor() == color);
 									}
-									while (i >= 1 && i < LevelConfig.columns - 1 && this.activeSquares[Help.getXY(i + 1, j)].getColor() == num && this.activeSquares[Help.getXY(i - 1, j)].getColor() == num);
+									while (i >= 1 && i < LevelConfig.columns - 1 && this.activeSquares[Help.getXY(i + 1, j)].getColor() == color && this.activeSquares[Help.getXY(i - 1, j)].getColor() == color);
 								}
-								while (i < LevelConfig.columns - 2 && this.activeSquares[Help.getXY(i + 1, j)].getColor() == num && this.activeSquares[Help.getXY(i + 2, j)].getColor() == num);
+								while (i < LevelConfig.columns - 2 && this.activeSquares[Help.getXY(i + 1, j)].getColor() == color && this.activeSquares[Help.getXY(i + 2, j)].getColor() == color);
 							}
-							while (j >= 2 && this.activeSquares[Help.getXY(i, j - 1)].getColor() == num && this.activeSquares[Help.getXY(i, j - 2)].getColor() == num);
+							while (j >= 2 && this.activeSquares[Help.getXY(i, j - 1)].getColor() == color && this.activeSquares[Help.getXY(i, j - 2)].getColor() == color);
 						}
-						while (j >= 1 && j < LevelConfig.rows - 1 && this.activeSquares[Help.getXY(i, j - 1)].getColor() == num && this.activeSquares[Help.getXY(i, j + 1)].getColor() == num);
+						while (j >= 1 && j < LevelConfig.rows - 1 && this.activeSquares[Help.getXY(i, j - 1)].getColor() == color && this.activeSquares[Help.getXY(i, j + 1)].getColor() == color);
 					}
-					while (j < LevelConfig.rows - 2 && this.activeSquares[Help.getXY(i, j + 1)].getColor() == num && this.activeSquares[Help.getXY(i, j + 2)].getColor() == num);
-					this.activeSquares[Help.getXY(i, j)].element.elementColor = (ElementColor)num;
+					while (j < LevelConfig.rows - 2 && this.activeSquares[Help.getXY(i, j + 1)].getColor() == color && this.activeSquares[Help.getXY(i, j + 2)].getColor() == color);
+					this.activeSquares[Help.getXY(i, j)].element.elementColor = (ElementColor)color;
 					this.activeSquares[Help.getXY(i, j)].element.Init(false);
 				}
 			}

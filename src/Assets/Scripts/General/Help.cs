@@ -211,7 +211,7 @@ public class Help : MonoBehaviour {
 		return 0;
 	}
 
-	public static int getMultiplayer(MatchShape ms, ComboType ct){
+	public static int getMultiplier(MatchShape ms, ComboType ct){
 		if(ms == MatchShape.HorizontalStripped || ms == MatchShape.VerticalStripped){
 			return 1;
 		}

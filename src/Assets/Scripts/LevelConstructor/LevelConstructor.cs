@@ -1,4 +1,4 @@
-using System;using System.Collections;using System.Collections.Generic;using UnityEngine;using SimpleJSON;public class LevelConstructor : MonoBehaviour{	public LevelController levelController;	public GameObject game;	public GameObject constructor;			public ElementColor selectedElementColor;	public MatchShape selectedMatchShape;	public SquareType selecredSquareType;	public ObstacleType selecredDownObstacleType;	public ObstacleType selecredTopObstacleType;	public int level;
+using System;using System.Collections;using System.Collections.Generic;using UnityEngine;using SimpleJSON;public class LevelConstructor : MonoBehaviour{	public LevelController levelController;	public GameObject game;	public GameObject constructor;			public ElementColor selectedElementColor;	public MatchShape selectedMatchShape;	public SquareType selectedSquareType;	public ObstacleType selectedDownObstacleType;	public ObstacleType selectedTopObstacleType;	public int level;
 	public int chapter;	public string levelName;	public UIInput levelNameInput;	public int enableColors;	public UILabel enableColorsInput;	public UILabel levelId;	public int columns;	public int rows;	public UISlider columnsSlider;	public UISlider rowsSlider;	public UIInput columnsInput;	public UIInput rowsInput;	public UIInput onestarInput;	public UIInput twostarsInput;	public UIInput threestarsInput;	public UIInput movesInput;
 	public List<Task> tasks;	public List<LevelConstructorTask> levelConstructorTasks;		public LevelConstructorSquare levelConstructorSquarePref;	public LevelConstructorSquare[,] levelConstructorSquares;		public UISprite bg;	public Transform squareField;
 	public Level currentLevel;	public List<Level> levels;	public LevelConstructorLoadSelection levelConstructorLoadSelection;		public LevelConstructorErrorPopUp levelConstructorErrorPopUp;
@@ -22,9 +22,9 @@ using System;using System.Collections;using System.Collections.Generic;using Uni
 		string json = www.text;
 		result = json.Split(',','\n');
 		json = "{\n    \"name\":"+json +"\n}";
-		JSONNode testing = JSON.Parse(www.text);
+		JSONNode node = JSON.Parse(www.text);
 		levels = new List<Level>();
-		foreach (var level in testing.AsArray)
+		foreach (var level in node.AsArray)
 		{
 			Level newLevel = JsonUtility.FromJson<Level>(level.ToString());
 			levels.Add(newLevel);
@@ -75,9 +75,9 @@ using System;using System.Collections;using System.Collections.Generic;using Uni
          form.AddField("data", json);
 
          UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(url, form);         yield return www.Send();
-      Debug.Log(www.downloadHandler.text);          var testing = JSON.Parse(www.downloadHandler.text);
+      Debug.Log(www.downloadHandler.text);          var node = JSON.Parse(www.downloadHandler.text);
          currentLevel = new Level();
-         currentLevel = JsonUtility.FromJson<Level>(testing.ToString());
+         currentLevel = JsonUtility.FromJson<Level>(node.ToString());
          StartCoroutine(Load(true));	}
 	public void LoadLevel(Level lvl)	{		currentLevel = lvl;		levelId.text = "id : "+lvl.id.ToString();
 		columns = lvl.data.columns;		rows = lvl.data.rows;        columnsInput.text = columns.ToString();        rowsInput.text = rows.ToString();        columnsSlider.value = (float)columns/9;

@@ -2,15 +2,15 @@ using UnityEngine;
 
 public class PlayBurst : MonoBehaviour
 {
-	public static PlayBurst PlBurst;
+	public static PlayBurst main;
 	public ParticleSystem burst;
 
 	public void Awake()
 	{
-		PlBurst = this;
+		main = this;
 	}
 
-	public void PlayBrst(Vector3 position)
+	public void Play(Vector3 position)
 	{
 		transform.position = position;
 		burst.Play();

@@ -22,9 +22,9 @@ public class Element : MonoBehaviour {
 	public ScoreLabel 		  scoreLabel;
 	public ElementEvent 	  elementEvent;
 	public bool 			  swap;
-	public ElementColor 	  testColor;
+	public ElementColor 	  listedColor;
 	public int 				  hp;
-	public int 				  test;
+	public int 				  blastHit;
 	public int 				  obstacleScore;
 	public List<Element>      list;
 	public int 				  scoreforcombo;
@@ -67,11 +67,11 @@ public class Element : MonoBehaviour {
 			LevelController.main.colors[7].els.Add (this);
 			break;
 		}
-		testColor = elementColor;
+		listedColor = elementColor;
 	}
 
 	public void ElementColorRemove(){
-		switch (testColor){
+		switch (listedColor){
 		case ElementColor.Red:
 			LevelController.main.colors[2].els.Remove (this);
 			break;
@@ -137,7 +137,7 @@ public class Element : MonoBehaviour {
 		Destr (true);
 		square.DestrChocolate();
 		Debug.Log ("Press");
-		LevelController.main.StarMatch (false);
+		LevelController.main.StartMatch (false);
 	}
 
 	public void DragStart(){
@@ -251,7 +251,7 @@ public class Element : MonoBehaviour {
 			Move (square.transform.localPosition, 1, 0, "EndBackMove");
 			switchElement.Move (switchElement.square.transform.localPosition, 1, 0, "EndMove");
 		}  else {
-			LevelController.main.StarMatch (!LevelController.main.superhand);
+			LevelController.main.StartMatch (!LevelController.main.superhand);
 		}
 		yield return new WaitForFixedUpdate ();
 	}
@@ -484,7 +484,7 @@ public class Element : MonoBehaviour {
 		}
 		LevelController.main.elementsForDestr.Add (this);
 		if (spr.spriteName != "BigT" && task) {
-			switch(testColor){
+			switch(listedColor){
 			case ElementColor.Red:
 				LevelController.main.TaskMinusAnim (1,this.gameObject.transform.parent.position, spr.spriteName);
 				LevelController.main.TasksMinus (1, 0);
@@ -517,7 +517,7 @@ public class Element : MonoBehaviour {
 			de.firstMatch = matchShape;
 			LevelController.main.destrEvents.Add (de);
 		}
-			StartCoroutine (Destoing());
+			StartCoroutine (Destroying());
 	}
 
 	public bool CheckForNextMatch(MatchShape next){
@@ -545,10 +545,10 @@ public class Element : MonoBehaviour {
 		return false;
 	}
 
-	IEnumerator Destoing(){
+	IEnumerator Destroying(){
 		this.nextbool = false;
 		int score = Help.getNextMatchScore (nextMatchShape) + Help.getMatchScore (matchShape);
-		int multiplayer = Help.getMultiplayer (matchShape, comboType);
+		int multiplier = Help.getMultiplier (matchShape, comboType);
 		if (matchShape == MatchShape.Package || hp != 0) {
 			this.Init (false);
 			Scale (new Vector3 (0.7f, 0.7f, 0.1f), 0.51f);
@@ -557,24 +557,24 @@ public class Element : MonoBehaviour {
 		}
 		yield return new WaitForSeconds (0.17f);
 
-		if (multiplayer == 0) {
+		if (multiplier == 0) {
 			if (scoreforcombo == 1) {
-				multiplayer = 1;
+				multiplier = 1;
 			} else if (scoreforcombo == 200) {
 				score += scoreforcombo;
-				multiplayer = 3;
+				multiplier = 3;
 			} else if (scoreforcombo == 400) {
 				score += scoreforcombo;
-				multiplayer = 4;
+				multiplier = 4;
 			} else if(scoreforcombo != 0) {
 				score += scoreforcombo;
-				multiplayer = 1;
+				multiplier = 1;
 			}
 		}
 		if (elementColor == ElementColor.BlackGrille) {
 			obstacleScore = 70;
 		}
-		scoreLabel.Init (score + test * 25 * multiplayer + obstacleScore, Help.getScoreColor (elementColor));
+		scoreLabel.Init (score + blastHit * 25 * multiplier + obstacleScore, Help.getScoreColor (elementColor));
 		if (!nextbool) {
 			nextbool = CheckForNextMatch (nextMatchShape);
 		} 

@@ -13,7 +13,7 @@ public class Booster : MonoBehaviour
 
     public void Init(bool active)
     {
-        bool isChoco = false;
+        bool hasTarget = false;
 
         close = false;
         if(boosterId == 0 && PlayerPrefs.GetInt("Level_"+18, 0) == 0)
@@ -32,9 +32,9 @@ public class Booster : MonoBehaviour
                 foreach (Square sq in LevelController.main.squares)
                 {
                     if (sq.obstacleTop.obstacleType == ObstacleType.Chocolate)
-                        isChoco = true;
+                        hasTarget = true;
                 }
-                if (!isChoco)
+                if (!hasTarget)
                 {
                     col.enabled = false;
                     bg.color = Color.gray;
@@ -52,12 +52,12 @@ public class Booster : MonoBehaviour
                 foreach (Square sq in LevelController.main.squares)
                 {
                     if (sq.obstacleTop.obstacleType != ObstacleType.None)
-                        isChoco = true;
+                        hasTarget = true;
                     if(sq.element != null)
                         if(sq.element.elementColor == ElementColor.BlackGrille)
-                            isChoco = true;
+                            hasTarget = true;
                 }
-                if (!isChoco)
+                if (!hasTarget)
                 {
                     col.enabled = false;
                     bg.color = Color.gray;

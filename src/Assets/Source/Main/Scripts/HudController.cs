@@ -89,7 +89,7 @@ public class HudController : MonoBehaviour
 				if (sq.obstacleTop.obstacleType == ObstacleType.Chocolate)
 					sq.obstacleTop.Destr();
 			}
-			lc.StarMatch(false);
+			lc.StartMatch(false);
 			return;
 		}
 		boosters[id].Init(true);

@@ -68,7 +68,6 @@ public enum ElementEvent
 public enum ComboType
 {
 	None,
-	none = None,
 	Package,
 	PackageVsLittleT,
 	PackageVsHorizontalStripped,

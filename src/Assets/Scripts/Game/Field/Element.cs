@@ -524,10 +524,10 @@ public class Element : MonoBehaviour {
 		if (next == MatchShape.None) {
 			return false;
 		}
-		if (comboType != ComboType.none) {
+		if (comboType != ComboType.None) {
 			Debug.Log (list.Count);
 			foreach (Element e in list) {
-				if (e.matchShape != MatchShape.Package && e.comboType == ComboType.none && next != MatchShape.Three) {
+				if (e.matchShape != MatchShape.Package && e.comboType == ComboType.None && next != MatchShape.Three) {
 					e.nextbool = true;
 					e.CheckForNextMatch (next);
 					this.nextMatchShape = MatchShape.None;
@@ -580,7 +580,7 @@ public class Element : MonoBehaviour {
 		} 
 
 		yield return new WaitForSeconds (0.17f);
-		if (comboType != ComboType.none && hp != 0) {
+		if (comboType != ComboType.None && hp != 0) {
 			nextbool = true;
 		}
 		yield return new WaitForSeconds (0.51f);

@@ -158,7 +158,7 @@ public class MainController : MonoBehaviour
 
     public void AddGold()
     {
-        EventSender.main.AddEvent(4, "{\"amount\": " + 10000 + ", \"date\": \"" + DateTime.UtcNow.ToString("yyyy-MM-dd") + "\"}");
+        EventSender.main.AddEvent((int)EventType.GOLD, "{\"amount\": " + 10000 + ", \"date\": \"" + DateTime.UtcNow.ToString("yyyy-MM-dd") + "\"}");
     }
 
     public void WinOneLevel()

@@ -74,7 +74,7 @@ public class OutOfMovesPopUp : PopUp
             LevelController.main.UpdateMove();
             Hide();
             GlobalConfig.GoldMinus(25, "add_moves_5");
-            eventSender.AddEvent(4, "{\"amount\": " + (-25) + ", \"date\": \"" + DateTime.UtcNow.ToString("yyyy-MM-dd") + "\"}");
+            eventSender.AddEvent((int)EventType.GOLD, "{\"amount\": " + (-25) + ", \"date\": \"" + DateTime.UtcNow.ToString("yyyy-MM-dd") + "\"}");
             SoundController.main.StartGame();
         }
         else

@@ -378,7 +378,7 @@ public class LevelController : MonoBehaviour
 			if (bombColor < ElementColor.Red || bombColor > ElementColor.Purple)
 			{
 				List<int> present = new List<int>();
-				for (int i = 2; i < 8; i++)
+				for (int i = (int)ElementColor.Red; i <= (int)ElementColor.Purple; i++)
 				{
 					if (colors[i].els.Count != 0)
 						present.Add(i);

@@ -47,8 +47,8 @@ public class SquaresController : MonoBehaviour
 		{
 			for (int j = 0; j < LevelConfig.rows; j++)
 			{
-				int color = 8;
-				if (this.activeSquares[Help.getXY(i, j)].getColor() == 8)
+				int color = (int)ElementColor.Random;
+				if (this.activeSquares[Help.getXY(i, j)].getColor() == (int)ElementColor.Random)
 				{
 					do
 					{
@@ -62,7 +62,7 @@ public class SquaresController : MonoBehaviour
 									{
 										do
 										{
-											color = UnityEngine.Random.Range(2, LevelConfig.enableColors);
+											color = UnityEngine.Random.Range((int)ElementColor.Red, LevelConfig.enableColors);
 										}
 										while (i >= 2 && this.activeSquares[Help.getXY(i - 1, j)].getColor() == color && this.activeSquares[Help.getXY(i - 2, j)].getColor() == color);
 									}

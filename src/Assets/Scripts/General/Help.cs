@@ -240,7 +240,7 @@ public class Help : MonoBehaviour {
 			LevelController.main.colorsForBomb.Remove((int)r);
 			return r;
 		}
-		return (ElementColor)UnityEngine.Random.Range(2, LevelConfig.enableColors);
+		return (ElementColor)UnityEngine.Random.Range((int)ElementColor.Red, LevelConfig.enableColors);
 	}
 
 	public static void CleanGameField(Transform trans){

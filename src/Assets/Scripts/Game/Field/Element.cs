@@ -49,22 +49,22 @@ public class Element : MonoBehaviour {
 		ElementColorRemove ();
 		switch (elementColor) {
 		case ElementColor.Red:
-			LevelController.main.colors[2].els.Add (this);
+			LevelController.main.colors[(int)ElementColor.Red].els.Add (this);
 			break;
 		case ElementColor.Orange:
-			LevelController.main.colors[3].els.Add (this);
+			LevelController.main.colors[(int)ElementColor.Orange].els.Add (this);
 			break;
 		case ElementColor.Yellow:
-			LevelController.main.colors[4].els.Add (this);
+			LevelController.main.colors[(int)ElementColor.Yellow].els.Add (this);
 			break;
 		case ElementColor.Green:
-			LevelController.main.colors[5].els.Add (this);
+			LevelController.main.colors[(int)ElementColor.Green].els.Add (this);
 			break;
 		case ElementColor.Blue:
-			LevelController.main.colors[6].els.Add (this);
+			LevelController.main.colors[(int)ElementColor.Blue].els.Add (this);
 			break;
 		case ElementColor.Purple:
-			LevelController.main.colors[7].els.Add (this);
+			LevelController.main.colors[(int)ElementColor.Purple].els.Add (this);
 			break;
 		}
 		listedColor = elementColor;
@@ -73,22 +73,22 @@ public class Element : MonoBehaviour {
 	public void ElementColorRemove(){
 		switch (listedColor){
 		case ElementColor.Red:
-			LevelController.main.colors[2].els.Remove (this);
+			LevelController.main.colors[(int)ElementColor.Red].els.Remove (this);
 			break;
 		case ElementColor.Orange:
-			LevelController.main.colors[3].els.Remove (this);
+			LevelController.main.colors[(int)ElementColor.Orange].els.Remove (this);
 			break;
 		case ElementColor.Yellow:
-			LevelController.main.colors[4].els.Remove (this);
+			LevelController.main.colors[(int)ElementColor.Yellow].els.Remove (this);
 			break;
 		case ElementColor.Green:
-			LevelController.main.colors[5].els.Remove (this);
+			LevelController.main.colors[(int)ElementColor.Green].els.Remove (this);
 			break;
 		case ElementColor.Blue:
-			LevelController.main.colors[6].els.Remove (this);
+			LevelController.main.colors[(int)ElementColor.Blue].els.Remove (this);
 			break;
 		case ElementColor.Purple:
-			LevelController.main.colors[7].els.Remove (this);
+			LevelController.main.colors[(int)ElementColor.Purple].els.Remove (this);
 			break;
 		}
 	}

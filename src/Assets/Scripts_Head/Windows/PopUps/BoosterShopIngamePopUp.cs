@@ -74,7 +74,7 @@ public class BoosterShopIngamePopUp : PopUp
 		if (prices [0] <= GlobalConfig.gold) 
 		{
 			GlobalConfig.GoldMinus (prices [0], "booster_id_" + boosterId + "_x3");
-			eventSender.AddEvent (4, "{" +
+			eventSender.AddEvent ((int)EventType.GOLD, "{" +
 			"\"amount\": " + -prices [0] + ", " +
 			"\"date\": \"" + System.DateTime.UtcNow.ToString ("yyyy-MM-dd") + "\"" +
 			"}");
@@ -100,7 +100,7 @@ public class BoosterShopIngamePopUp : PopUp
 		if (prices [1] <= GlobalConfig.gold) 
 		{
 			GlobalConfig.GoldMinus (prices [1], "booster_id_" + boosterId + "_x6");
-			eventSender.AddEvent (4, "{" +
+			eventSender.AddEvent ((int)EventType.GOLD, "{" +
 			"\"amount\": " + -prices [1] + ", " +
 			"\"date\": \"" + System.DateTime.UtcNow.ToString ("yyyy-MM-dd") + "\"" +
 			"}");
@@ -126,7 +126,7 @@ public class BoosterShopIngamePopUp : PopUp
 		if (prices [2] <= GlobalConfig.gold) 
 		{
 			GlobalConfig.GoldMinus (prices [2], "booster_id_" + boosterId + "_x9");
-			eventSender.AddEvent (4, "{" +
+			eventSender.AddEvent ((int)EventType.GOLD, "{" +
 			"\"amount\": " + -prices [2] + ", " +
 			"\"date\": \"" + System.DateTime.UtcNow.ToString ("yyyy-MM-dd") + "\"" +
 			"}");

@@ -49,7 +49,7 @@ public class BoosterShopPopUp : PopUp
         else
         {
 			GlobalConfig.GoldMinus(boosterPrice, "booster_id_" + boosterId + "_x3");
-			eventSender.AddEvent(4, "{" +
+			eventSender.AddEvent((int)EventType.GOLD, "{" +
 			"\"amount\": " + -boosterPrice + ", " +
 				"\"date\": \"" + System.DateTime.UtcNow.ToString("yyyy-MM-dd") + "\"" +
 			"}");

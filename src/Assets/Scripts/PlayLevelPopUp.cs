@@ -136,21 +136,15 @@ public class PlayLevelPopUp : PopUp
         {
             for (int c = 0; c < GlobalConfig.currentLevel.data.columns; c++)
             {
-                string ss = string.Empty;
-                ss = GlobalConfig.currentLevel.data.elementColors[Help.getXY(c, r)];
-                LevelConfig.elementColors.Add(ss);
+                LevelConfig.elementColors.Add(GlobalConfig.currentLevel.data.elementColors[Help.getXY(c, r)]);
 
-                ss = GlobalConfig.currentLevel.data.matchShapes[Help.getXY(c, r)];
-                LevelConfig.matchShapes.Add(ss);
+                LevelConfig.matchShapes.Add(GlobalConfig.currentLevel.data.matchShapes[Help.getXY(c, r)]);
 
-                ss = GlobalConfig.currentLevel.data.squareTypes[Help.getXY(c, r)];
-                LevelConfig.squareTypes.Add(ss);
+                LevelConfig.squareTypes.Add(GlobalConfig.currentLevel.data.squareTypes[Help.getXY(c, r)]);
 
-                ss = GlobalConfig.currentLevel.data.obstacleTypesDown[Help.getXY(c, r)];
-                LevelConfig.obstacleTypesDown.Add(ss);
+                LevelConfig.obstacleTypesDown.Add(GlobalConfig.currentLevel.data.obstacleTypesDown[Help.getXY(c, r)]);
 
-                ss = GlobalConfig.currentLevel.data.obstacleTypesTop[Help.getXY(c, r)];
-                LevelConfig.obstacleTypesTop.Add(ss);
+                LevelConfig.obstacleTypesTop.Add(GlobalConfig.currentLevel.data.obstacleTypesTop[Help.getXY(c, r)]);
             }
         }
 

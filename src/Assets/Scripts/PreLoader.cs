@@ -89,10 +89,6 @@ public class PreLoader : MonoBehaviour {
 		WWW www = new WWW (url);
 		yield return www;
 
-		string json = www.text;
-		json = "{\n    \"name\":" + json + "\n}";
-
-
 		Debug.Log (Application.persistentDataPath);
 
 		if(www.error == null)

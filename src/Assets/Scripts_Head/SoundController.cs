@@ -64,11 +64,7 @@ public class SoundController : MonoBehaviour
             game.volume = 0;
         }
 
-        AudioSource[] sources;
-
-        sources = this.GetComponents<AudioSource>();
-
-        foreach (AudioSource source in sources)
+        foreach (AudioSource source in this.GetComponents<AudioSource>())
         {
             if (source != game)
             {

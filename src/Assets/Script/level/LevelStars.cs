@@ -39,25 +39,25 @@ public class LevelStars : MonoBehaviour
 	{
 		if (score <= oneStarScore) 
 		{
-			oneStarLine.value = (float)score / (float)threeStarsScore;
+			oneStarLine.value = score / threeStarsScore;
 		} else 
 		{
-			oneStarLine.value = (float)oneStarScore / (float)threeStarsScore;
+			oneStarLine.value = oneStarScore / threeStarsScore;
 			oneStarSpr.spriteName = "star_full";
 		}
 		
 		if (score <= twoStarsScore) 
 		{
-			twoStarsLine.value = (float)score / (float)threeStarsScore;
+			twoStarsLine.value = score / threeStarsScore;
 		} else 
 		{
-			twoStarsLine.value = (float)twoStarsScore / (float)threeStarsScore;
+			twoStarsLine.value = twoStarsScore / threeStarsScore;
 			twoStarsSpr.spriteName = "star_full";
 		}
 		
 		if (score <= threeStarsScore) 
 		{
-			threeStarsLine.value = (float)score / (float)threeStarsScore;
+			threeStarsLine.value = score / threeStarsScore;
 		} else 
 		{
 			threeStarsLine.value = 1;
@@ -66,7 +66,7 @@ public class LevelStars : MonoBehaviour
 		
 		if (score > threeStarsScore)
 		{
-			moreThanStarsLine.value = (float)score / (float)threeStarsScore * 0.82f;
+			moreThanStarsLine.value = score / threeStarsScore * 0.82f;
 		}
 	}
 	

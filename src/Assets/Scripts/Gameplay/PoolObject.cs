@@ -6,8 +6,7 @@ public class PoolObject : MonoBehaviour
 {
 	public void Instatiate(Vector3 pos)
 	{
-		iTween[] componentsInChildren = base.GetComponentsInChildren<iTween>();
-		foreach (iTween obj in componentsInChildren)
+		foreach (iTween obj in base.GetComponentsInChildren<iTween>())
 		{
 			UnityEngine.Object.Destroy(obj);
 		}

@@ -22,19 +22,7 @@ public class ScoreLabel : MonoBehaviour
 
 	public void Scale(Vector3 to, float time, string func = "Test")
 	{
-		iTween.ScaleTo(base.gameObject, iTween.Hash(new object[]
-		{
-			"scale",
-			to,
-			"islocal",
-			true,
-			"time",
-			time,
-			"easetype",
-			iTween.EaseType.linear,
-			"oncomplete",
-			func
-		}));
+		iTween.ScaleTo(base.gameObject, iTween.Hash("scale", to, "islocal", true, "time", time, "easetype", iTween.EaseType.linear, "oncomplete", func));
 	}
 
 	private IEnumerator ScoreAnim()

@@ -106,14 +106,14 @@ public class Square : MonoBehaviour
 					square.element.comboType = this.element.comboType;
 					square.element.Init(false);
 					this.element.poolObject.transform.localPosition = square.transform.localPosition;
-					n = (int)((square.element.poolObject.transform.localPosition.y + (float)LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - (float)square.row);
+					n = (int)((square.element.poolObject.transform.localPosition.y + LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - square.row);
 					square.element.Move(square.transform.localPosition, n, delay, "EndFallingAndRemove", false);
-					delay += (int)((square.element.poolObject.transform.localPosition.y + (float)LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - (float)square.row) - 1;
+					delay += (int)((square.element.poolObject.transform.localPosition.y + LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - square.row) - 1;
 					square.element = null;
 				}
 			}
 		}
-		n = (int)((this.element.poolObject.transform.localPosition.y + (float)LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - (float)this.element.square.row);
+		n = (int)((this.element.poolObject.transform.localPosition.y + LevelConfig.rows * LevelConfig.squareSize.y / 2f - LevelConfig.squareSize.y / 2f) / LevelConfig.squareSize.y - this.element.square.row);
 		this.element.Move(this.element.square.transform.localPosition, n, delay, "EndMove", false);
 	}
 

@@ -9,8 +9,6 @@ public class Help : MonoBehaviour {
 	}
 
 	public static string ChangeElementSprite(ElementColor elementColor, MatchShape matchShape, ComboType comboType = ComboType.None){
-		string spriteSrc = string.Empty;
-
 		if(comboType == ComboType.Package){
 			return "PackageCombo_"+elementColor;
 		} else if(comboType == ComboType.PackageVsLittleT){
@@ -23,7 +21,7 @@ public class Help : MonoBehaviour {
 			return "SuperEgg";
 		}
 
-		spriteSrc = matchShape.ToString();
+		string spriteSrc = matchShape.ToString();
 
 		if(matchShape == MatchShape.Three || matchShape == MatchShape.None){
 			spriteSrc = elementColor.ToString();
@@ -35,8 +33,7 @@ public class Help : MonoBehaviour {
 	}
 
 	public static string ChangeObstacleSprite(ObstacleType obstacleType, int hp = 0){
-		string obstacleImg = string.Empty;
-		obstacleImg = obstacleType.ToString();
+		string obstacleImg = obstacleType.ToString();
 		if(obstacleType == ObstacleType.MultilayerRestorZephyr && hp == 0){
 			obstacleImg = "MultilayerZephyr";
 		}
@@ -131,7 +128,7 @@ public class Help : MonoBehaviour {
 		case  ElementColor.Purple:
 			return new Color32(128,0,128,255);
 		}
-		return new Color32((byte)255,(byte)255,(byte)255,(byte)255);
+		return new Color32(255,255,255,255);
 	}
 
  	public static int getMatchScore(MatchShape ms){

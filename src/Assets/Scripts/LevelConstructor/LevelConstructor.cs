@@ -12,7 +12,7 @@ using System;using System.Collections;using System.Collections.Generic;using Uni
 		levelConstructorSquares = new LevelConstructorSquare[columns,rows];		for(int c = 0; c < columns; c++)		{			for(int r = 0; r < rows; r++)			{				if(currentLevel != null && init != true)				{					CreateSquare(c,r,																	(ElementColor)Enum.Parse(typeof(ElementColor),currentLevel.data.elementColors[c+r*columns]),																	(SquareType)Enum.Parse(typeof(SquareType),currentLevel.data.squareTypes[c+r*columns]),																	(MatchShape)Enum.Parse(typeof(MatchShape),currentLevel.data.matchShapes[c+r*columns]),																	(ObstacleType)Enum.Parse(typeof(ObstacleType),currentLevel.data.obstacleTypesDown[c+r*columns]),																	(ObstacleType)Enum.Parse(typeof(ObstacleType),currentLevel.data.obstacleTypesTop[c+r*columns]));				}				else
 				{
 					CreateSquare(c,r,ElementColor.Random,SquareType.None,MatchShape.None,ObstacleType.None,ObstacleType.None);				}			}		}		init = false;	}	public void CreateSquare(int x, int y, ElementColor color = ElementColor.Random, SquareType squareType = SquareType.None, MatchShape matchShape = MatchShape.None, ObstacleType obstacleTypeDown = ObstacleType.None, ObstacleType obstacleTypeTop = ObstacleType.None)	{
-		LevelConstructorSquare newSquare = Instantiate(levelConstructorSquarePref) as LevelConstructorSquare; 		newSquare.transform.parent = squareField;		newSquare.transform.localPosition = Help.getLocalPosition(x,y); 		newSquare.transform.localScale = Vector3.one;		newSquare.name = "element_"+x+"_"+y;		newSquare.column = x;		newSquare.row = y;		newSquare.squareType = squareType;		newSquare.obstacleDown.obstacleType = obstacleTypeDown;		newSquare.obstacleDown.Init();		newSquare.obstacleTop.obstacleType = obstacleTypeTop;		if(newSquare.obstacleTop.obstacleType == ObstacleType.MultilayerZephyr || newSquare.obstacleTop.obstacleType == ObstacleType.MultilayerRestorZephyr)
+		LevelConstructorSquare newSquare = Instantiate(levelConstructorSquarePref); 		newSquare.transform.parent = squareField;		newSquare.transform.localPosition = Help.getLocalPosition(x,y); 		newSquare.transform.localScale = Vector3.one;		newSquare.name = "element_"+x+"_"+y;		newSquare.column = x;		newSquare.row = y;		newSquare.squareType = squareType;		newSquare.obstacleDown.obstacleType = obstacleTypeDown;		newSquare.obstacleDown.Init();		newSquare.obstacleTop.obstacleType = obstacleTypeTop;		if(newSquare.obstacleTop.obstacleType == ObstacleType.MultilayerZephyr || newSquare.obstacleTop.obstacleType == ObstacleType.MultilayerRestorZephyr)
 		{
 			newSquare.obstacleTop.hp = 5;		}		else
 		{			newSquare.obstacleTop.hp = 0;		}		newSquare.obstacleTop.Init();		newSquare.levelConstructorElement.elementColor = color;					newSquare.levelConstructorElement.matchShape = matchShape;		newSquare.levelConstructorElement.Init();						levelConstructorSquares[x,y] = newSquare;	}	public void BaseConfigInit()	{		LevelConfig.columns = columns;			LevelConfig.rows = rows;			LevelConfig.enableColors = 8;		LevelConfig.squareSize = new Vector2(100,100); 	}
@@ -21,7 +21,6 @@ using System;using System.Collections;using System.Collections.Generic;using Uni
 		yield return www;
 		string json = www.text;
 		result = json.Split(',','\n');
-		json = "{\n    \"name\":"+json +"\n}";
 		JSONNode node = JSON.Parse(www.text);
 		levels = new List<Level>();
 		foreach (var level in node.AsArray)
@@ -61,8 +60,8 @@ using System;using System.Collections;using System.Collections.Generic;using Uni
 		myData.oneStarScore = LevelConfig.oneStarScore;
 		myData.twoStarsScore = LevelConfig.twoStarsScore;
 		myData.threeStarsScore = LevelConfig.threeStarsScore;                 myData.tasks.AddRange(tasks);
-                 for (int r = 0; r < rows; r++)		{ 			for (int c = 0; c < columns; c++)			{               string m = string.Empty;               m = levelConstructorSquares[c, r].levelConstructorElement.elementColor.ToString();               myData.elementColors.Add(m);               m = levelConstructorSquares[c, r].levelConstructorElement.matchShape.ToString();               myData.matchShapes.Add(m);
-               m = levelConstructorSquares[c, r].squareType.ToString();               myData.squareTypes.Add(m);               m = levelConstructorSquares[c, r].obstacleDown.obstacleType.ToString();               myData.obstacleTypesDown.Add(m);               m = levelConstructorSquares[c, r].obstacleTop.obstacleType.ToString();               myData.obstacleTypesTop.Add(m);            }        }       
+                 for (int r = 0; r < rows; r++)		{ 			for (int c = 0; c < columns; c++)			{               myData.elementColors.Add(levelConstructorSquares[c, r].levelConstructorElement.elementColor.ToString());               myData.matchShapes.Add(levelConstructorSquares[c, r].levelConstructorElement.matchShape.ToString());
+               myData.squareTypes.Add(levelConstructorSquares[c, r].squareType.ToString());               myData.obstacleTypesDown.Add(levelConstructorSquares[c, r].obstacleDown.obstacleType.ToString());               myData.obstacleTypesTop.Add(levelConstructorSquares[c, r].obstacleTop.obstacleType.ToString());            }        }       
          string url = GlobalConfig.serverurl + "/api/GameLevels/createNew";
          WWWForm form = new WWWForm();
          if (currentLevel!=null)
@@ -76,7 +75,6 @@ using System;using System.Collections;using System.Collections.Generic;using Uni
 
          UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(url, form);         yield return www.Send();
       Debug.Log(www.downloadHandler.text);          var node = JSON.Parse(www.downloadHandler.text);
-         currentLevel = new Level();
          currentLevel = JsonUtility.FromJson<Level>(node.ToString());
          StartCoroutine(Load(true));	}
 	public void LoadLevel(Level lvl)	{		currentLevel = lvl;		levelId.text = "id : "+lvl.id.ToString();
@@ -100,12 +98,9 @@ using System;using System.Collections;using System.Collections.Generic;using Uni
 		LevelConfig.elementColors = new List<string>();		LevelConfig.matchShapes = new List<string>();		LevelConfig.squareTypes = new List<string>();		LevelConfig.obstacleTypesDown = new List<string>();		LevelConfig.obstacleTypesTop = new List<string>();		LevelConfig.tasks = new List<Task>();
 		for (int r = 0; r < rows; r++)
 		{ 			for (int c = 0; c < columns; c++)
-			{				string m = string.Empty;
-				m = levelConstructorSquares[c, r].levelConstructorElement.elementColor.ToString();
-				LevelConfig.elementColors.Add(m);
-				m = levelConstructorSquares[c, r].levelConstructorElement.matchShape.ToString();
-				LevelConfig.matchShapes.Add(m);
-				m = levelConstructorSquares[c, r].squareType.ToString();				LevelConfig.squareTypes.Add(m);				m = levelConstructorSquares[c, r].obstacleDown.obstacleType.ToString();				LevelConfig.obstacleTypesDown.Add(m);				m = levelConstructorSquares[c, r].obstacleTop.obstacleType.ToString();				LevelConfig.obstacleTypesTop.Add(m);
+			{				LevelConfig.elementColors.Add(levelConstructorSquares[c, r].levelConstructorElement.elementColor.ToString());
+				LevelConfig.matchShapes.Add(levelConstructorSquares[c, r].levelConstructorElement.matchShape.ToString());
+				LevelConfig.squareTypes.Add(levelConstructorSquares[c, r].squareType.ToString());				LevelConfig.obstacleTypesDown.Add(levelConstructorSquares[c, r].obstacleDown.obstacleType.ToString());				LevelConfig.obstacleTypesTop.Add(levelConstructorSquares[c, r].obstacleTop.obstacleType.ToString());
 			}		}		LevelConfig.tasks.AddRange(tasks);		levelController.score = 0;		levelController.UpdateScore();		levelController.Init();
         levelController.DragBlocked = false;	}	public void StopPlay()	{		playmode = false;		iTween.Stop();		constructor.SetActive(true);		game.SetActive(false);		Help.CleanGameField(squareField);
 		levelController.StopAllCoroutines();

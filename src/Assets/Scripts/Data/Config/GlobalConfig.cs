@@ -37,9 +37,8 @@ public static class GlobalConfig  {
 
 	public static int CreateLifeNotification(int seconds){
 		if(notifications){
-		int id = NotificationManager.Send(TimeSpan.FromSeconds(seconds),Application.productName, "Your lives are fully restored. Come back and play!",
-				                                 new Color(0, 0.6f, 1), NotificationIcon.Bell);
-		return id;}
+		return NotificationManager.Send(TimeSpan.FromSeconds(seconds),Application.productName, "Your lives are fully restored. Come back and play!",
+				                                 new Color(0, 0.6f, 1), NotificationIcon.Bell);}
 		return -1;
 	}
 
@@ -144,7 +143,7 @@ public static class GlobalConfig  {
 		parameters[AppEventParameterName.ContentID] = "Gold_spent_"+e;
 		parameters[AppEventParameterName.Description] ="Gold spent for "+e;
 		parameters[AppEventParameterName.ContentType] = e;
-		FB.LogAppEvent(AppEventName.SpentCredits, (float)n, parameters);
+		FB.LogAppEvent(AppEventName.SpentCredits, n, parameters);
 	}
 	#endregion
 	
@@ -345,11 +344,8 @@ public static class GlobalConfig  {
 		if(profilePhoto==null){
 			string filePath = Application.persistentDataPath + "/"+"profilePhoto";
 			if(File.Exists(filePath)){
-				Texture2D tempTexture = null;
-				byte[] fileData;
-				fileData = File.ReadAllBytes(filePath);
-				tempTexture = new Texture2D(2,2);
-				tempTexture.LoadImage(fileData);
+				Texture2D tempTexture = new Texture2D(2,2);
+				tempTexture.LoadImage(File.ReadAllBytes(filePath));
 				profilePhoto = tempTexture;}}
 		return profilePhoto;
 	 }

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Xunit;
 
-// Playing a level: LevelController's board cycle (DESIGN.md section 5), driven through the host.
+// Playing a level: LevelController's board cycle, driven through the host.
 // Boards are a filler with no match and no move (even columns Blue/Yellow, odd columns Orange/Green, by row) with
 // the test's pieces on it; enableColors 7, so the refill is Red..Blue and never Purple: Purple counts are exact.
 public class BoardTests

@@ -6,7 +6,7 @@ using Assets.SimpleAndroidNotifications;
 using UnityEngine;
 using Xunit;
 
-// The map and its popups (issue "Start the game"), and the rules they stand on: lives, gold, boosters, the magic wheel.
+// The map and its popups, and the rules they stand on: lives, gold, boosters, the magic wheel.
 public class MapTests
 {
 	static readonly string[] Grid = { "* * * * *", "* * * * *", "* * * * *", "* * * * *", "* * * * *" };
@@ -118,7 +118,7 @@ public class MapTests
 		else Assert.Equal("", EventSender.main.events);
 	}
 
-	// ---- The host jobs (issue "Start the game") ----
+	// ---- The host jobs ----
 
 	[Fact]
 	public void Job1_Start_PreLoaderSignsInQuietlyOffline()

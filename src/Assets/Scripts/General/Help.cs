@@ -233,7 +233,6 @@ public class Help : MonoBehaviour {
 				}
 			}
 			ElementColor r =(ElementColor) LevelController.main.colorsForBomb[UnityEngine.Random.Range(0,LevelController.main.colorsForBomb.Count)];
-			ec= r;
 			LevelController.main.colorsForBomb.Remove((int)r);
 			return r;
 		}

@@ -17,8 +17,8 @@ public class ReciepeUnlockPopUp : PopUp
         Show();
         image.spriteName = reciepesName[n];
         description.text = "You unloked " + reciepesNameDesc[n] + " reciepe!";
-        image.width = (int)image.GetAtlasSprite().width;
-        image.height = (int)image.GetAtlasSprite().height;
+        image.width = image.GetAtlasSprite().width;
+        image.height = image.GetAtlasSprite().height;
     }
 
     public void Close()
